@@ -1,0 +1,21 @@
+#!/usr/bin/env bash
+# The README's test command: builds every part of ProPTO.sln and runs all tests under Mono and Xvfb.
+# Prints a last line "N passed, N failed".
+set -uo pipefail
+cd "$(dirname "$0")/.."
+if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
+  apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y mono-devel xvfb || { echo "0 passed, 1 failed"; exit 1; }
+fi
+if ! dotnet build ProPTO.sln -nologo -v q; then
+  echo "build failed"; echo "0 passed, 1 failed"; exit 1
+fi
+out=$(mktemp)
+MONO_IOMAP=all xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
+  tests/bin/Debug/net48/ProPTO.Tests.dll -parallel none 2>&1 | tee "$out"
+summary=$(grep -oE 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+' "$out" | tail -1)
+rm -f "$out"
+if [ -z "$summary" ]; then echo "0 passed, 1 failed"; exit 1; fi
+read -r total errors failed skipped < <(echo "$summary" | grep -oE '[0-9]+' | tr '\n' ' ')
+bad=$((errors + failed))
+echo "$((total - bad - skipped)) passed, $bad failed"
+[ "$bad" -eq 0 ]
