@@ -97,12 +97,12 @@ namespace Syvetix.ProPTO
 		{
 			DateTime exp = DateTime.MinValue;
 			string newkey = oldkey;
-			ProPTOUtils.com.syvetix.www.WebServices webSvc;
+			Client_Setup_Part_2.proptoservice1.WebServices webSvc;
 			try
 			{
 				int maxemp;
 
-				webSvc = new ProPTOUtils.com.syvetix.www.WebServices();
+				webSvc = new Client_Setup_Part_2.proptoservice1.WebServices();
 				newkey = webSvc.GetUpdatedRegKey("ProPTOEncryptKey", int.Parse(compid));
 				if(!ProPTOEncryptKeyValid(newkey, out compid, out exp, out maxemp))
 				{

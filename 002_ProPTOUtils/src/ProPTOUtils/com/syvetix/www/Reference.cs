@@ -3,6 +3,7 @@ namespace ProPTOUtils.com.syvetix.www {
     using System.ComponentModel;
     using System.Web.Services.Protocols;
     using System.Xml.Serialization;
+    using Client_Setup_Part_2.proptoservice1;
     
     
     /// <remarks/>
