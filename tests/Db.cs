@@ -1,0 +1,59 @@
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+
+namespace ProPTO.Tests
+{
+	/// <summary>
+	/// The stand-in SQL Server's company database TWO, as the tests reach it.
+	/// </summary>
+	public static class Db
+	{
+		public const string Server = "127.0.0.1";
+		public const string Company = "TWO";
+		public const string User = "sa";
+		public const string Password = "ProPTO.sa1";
+		public static readonly string ConnectionString = "Data Source=" + Server + ";Initial Catalog=" + Company + ";User ID=" + User + ";Password=" + Password;
+
+		/// <summary>The checkout's root folder.</summary>
+		public static string Root
+		{
+			get
+			{
+				string dir = Path.GetDirectoryName(typeof(Db).Assembly.Location);
+				while (!File.Exists(Path.Combine(dir, "ProPTO.sln")))
+					dir = Path.GetDirectoryName(dir);
+				return dir;
+			}
+		}
+
+		/// <summary>Puts TWO back to GP's sample company with ProPTOScript.sql loaded.</summary>
+		public static void Reset()
+		{
+			ProcessStartInfo psi = new ProcessStartInfo("bash", "stubs/SqlServer/start.sh") { WorkingDirectory = Root, UseShellExecute = false };
+			using (Process p = Process.Start(psi))
+			{
+				p.WaitForExit();
+				if (p.ExitCode != 0)
+					throw new System.Exception("stubs/SqlServer/start.sh failed with " + p.ExitCode);
+			}
+		}
+
+		public static SqlConnection Open()
+		{
+			SqlConnection conn = new SqlConnection(ConnectionString);
+			conn.Open();
+			return conn;
+		}
+
+		public static object Scalar(string sql, params SqlParameter[] args)
+		{
+			using (SqlConnection conn = Open())
+			using (SqlCommand cmd = new SqlCommand(sql, conn))
+			{
+				cmd.Parameters.AddRange(args);
+				return cmd.ExecuteScalar();
+			}
+		}
+	}
+}
