@@ -9,7 +9,9 @@ namespace ProPTO.Tests
 	/// </summary>
 	public static class Db
 	{
-		public const string Server = "127.0.0.1";
+		/// <summary>The stand-in's port: 1433, or PROPTO_SQL_PORT where a run has its own copy.</summary>
+		public static readonly string Port = System.Environment.GetEnvironmentVariable("PROPTO_SQL_PORT") ?? "1433";
+		public static readonly string Server = Port == "1433" ? "127.0.0.1" : "127.0.0.1," + Port;
 		public const string Company = "TWO";
 		public const string User = "sa";
 		public const string Password = "ProPTO.sa1";
@@ -30,7 +32,7 @@ namespace ProPTO.Tests
 		/// <summary>Puts TWO back to GP's sample company with ProPTOScript.sql loaded.</summary>
 		public static void Reset()
 		{
-			ProcessStartInfo psi = new ProcessStartInfo("bash", "stubs/SqlServer/start.sh") { WorkingDirectory = Root, UseShellExecute = false };
+			ProcessStartInfo psi = new ProcessStartInfo("bash", "stubs/SqlServer/start.sh " + Port) { WorkingDirectory = Root, UseShellExecute = false };
 			using (Process p = Process.Start(psi))
 			{
 				p.WaitForExit();

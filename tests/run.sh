@@ -9,9 +9,10 @@ fi
 if ! dotnet build ProPTO.sln -nologo -v q; then
   echo "build failed"; echo "0 passed, 1 failed"; exit 1
 fi
+if ! bash stubs/SqlServer/start.sh "${PROPTO_SQL_PORT:-1433}"; then echo "SQL Server stand-in failed to start"; echo "0 passed, 1 failed"; exit 1; fi
 out=$(mktemp)
-MONO_IOMAP=all xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
-  tests/bin/Debug/net48/ProPTO.Tests.dll -parallel none 2>&1 | tee "$out"
+MONO_IOMAP=all timeout 3600 xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
+  tests/bin/Debug/net48/ProPTO.Tests.dll -parallel none -noshadow 2>&1 | tee "$out"
 summary=$(grep -oE 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+' "$out" | tail -1)
 rm -f "$out"
 if [ -z "$summary" ]; then echo "0 passed, 1 failed"; exit 1; fi

@@ -7,7 +7,6 @@ using Syvetix.CollectionsEx;
 
 namespace Syvetix.ProPTO.Calculator
 {
-    using ProPTOCalculator;
 
 	/// <summary>
 	/// DalraRo Customization

@@ -1,7 +1,6 @@
 using System;
 using System.Data.SqlClient;
 using Syvetix.GSUtils;
-using ProPTOCalculator;
 
 namespace Syvetix.ProPTO.Calculator
 {

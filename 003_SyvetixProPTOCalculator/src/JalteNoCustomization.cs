@@ -809,7 +809,7 @@ namespace Syvetix.ProPTO.Calculator
                 cmd.Connection = conn;
                 // Collects the latest 'PTOAccrual' transaction per employee for each type. These
                 // dates drive the lag checks in AlterActualHoursIssued.
-                cmd.CommandText = "Select empid, Max(TransactionDate) as LastAccrueDate from ptotransactionhistory where transtype = 'PTOAccrual' and ptotypeid = @typeid GROUP BY empid";
+                cmd.CommandText = "Select empid, Max(transdate) as LastAccrueDate from ptotransactionhistory where transtype = 'PTOAccrual' and ptotypeid = @typeid GROUP BY empid";
                 cmd.Parameters.AddWithValue("@typeid", ptoTypeID);
                 using (SqlDataReader dr = cmd.ExecuteReader())
                 {

@@ -693,7 +693,7 @@ namespace Syvetix.ProPTO.Calculator
                         if (scon.State != ConnectionState.Open)
                             scon.Open();
                         SqlCommand cmd = new SqlCommand("insert into ptotempalerts (title, body, alertdate, importance, exceptiontext, expdate) VALUES " +
-                            "('Calculation Alert', @body, 'LOW', @exceptiontext, @expdate)", 
+                            "('Calculation Alert', @body, GETDATE(), 'LOW', @exceptiontext, @expdate)", 
                             scon);
                         cmd.Parameters.AddWithValue("@body", "Error while determining if employee #" + hi.empid + " was eligible for the " + this.codeid +
                             " code according to the code's end date.  More information: " + ex.Message);
@@ -734,7 +734,7 @@ namespace Syvetix.ProPTO.Calculator
                     if (scon.State != ConnectionState.Open)
                         scon.Open();
                     SqlCommand cmd = new SqlCommand("insert into ptotempalerts (title, body, alertdate, importance, exceptiontext, expdate) VALUES " +
-                        "('Calculation Alert', @body, 'LOW', @exceptiontext, @expdate)",
+                        "('Calculation Alert', @body, GETDATE(), 'LOW', @exceptiontext, @expdate)",
                         scon);
                     cmd.Parameters.AddWithValue("@body", "Error while determining if employee #" + hi.empid + " was eligible for the " + this.codeid +
                         " code according to the code's start date.  More information: " + ex.Message);

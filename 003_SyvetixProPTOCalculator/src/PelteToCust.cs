@@ -620,7 +620,7 @@ namespace Syvetix.ProPTO.Calculator
 
                 cmd.Connection = conn;
 
-                cmd.CommandText = "Select empid, Max(TransactionDate) as LastAccrueDate from ptotransactionhistory where transtype = 'PTOAccrual' and ptotypeid = @typeid GROUP BY empid";
+                cmd.CommandText = "Select empid, Max(transdate) as LastAccrueDate from ptotransactionhistory where transtype = 'PTOAccrual' and ptotypeid = @typeid GROUP BY empid";
 
                 cmd.Parameters.AddWithValue("@typeid", accumCode);
 

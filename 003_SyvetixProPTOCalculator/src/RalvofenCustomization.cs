@@ -87,7 +87,7 @@ namespace Syvetix.ProPTO.Calculator
             {
                 // Per employee, column 1 is the latest transaction end and column 2 the earliest
                 // transaction begin in the current capture.
-                using (GSSqlDataReader dr = SqlUtils.GetReader("select employeeid, max(transenddate), min(transbegdate) from ptocapture group by employeeid", scon))
+                using (GSSqlDataReader dr = SqlUtils.GetReader("select employeeid, max(transenddate), min(transstartdate) from ptocapture group by employeeid", scon))
                 {
                     while (dr.Read())
                     {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using Syvetix.GSUtils;
-using ProPTOCalculator;
 
 namespace Syvetix.ProPTO.Calculator
 {

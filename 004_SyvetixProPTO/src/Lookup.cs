@@ -173,7 +173,7 @@ namespace Syvetix.ProPTO
 		{
 			set
 			{
-				if (value == SelectionMode.One)
+				if (value == System.Windows.Forms.SelectionMode.One)
 				{
 					this.dgLookup.SelectionMode = System.Windows.Forms.SelectionMode.One;
 				}

@@ -1633,7 +1633,7 @@ namespace Syvetix.ProPTO
         private void picOld_Click(object sender, System.EventArgs e) {
 
             Lookup look = new Lookup(Lookup.LookupTypes.Employee);
-            look.selectionMode = SelectionMode.SingleSelect;
+            look.selectionMode = System.Windows.Forms.SelectionMode.One;
             look.ShowDialog();
 
             if (look.SelectedItems.Length > 0) {
@@ -1671,7 +1671,7 @@ namespace Syvetix.ProPTO
 
         private void picNew_Click(object sender, System.EventArgs e) {
             Lookup look = new Lookup(Lookup.LookupTypes.Employee);
-            look.selectionMode = SelectionMode.SingleSelect;
+            look.selectionMode = System.Windows.Forms.SelectionMode.One;
             look.ShowDialog();
 
             if (look.SelectedItems.Length > 0) {

@@ -609,7 +609,8 @@ namespace Syvetix.ProPTO
         DATE4_I, 
         DATE5_I,
         BirthDate,
-        BirthDateAnniversary
+        BirthDateAnniversary,
+        NoEnd
     }
 
     public enum RuleTypes
