@@ -17,11 +17,13 @@ namespace ProPTO.Tests
 		public const string Password = "ProPTO.sa1";
 		public static readonly string ConnectionString = "Data Source=" + Server + ";Initial Catalog=" + Company + ";User ID=" + User + ";Password=" + Password;
 
-		/// <summary>The checkout's root folder.</summary>
+		/// <summary>The checkout's root folder (PROPTO_ROOT where the tests are built outside it).</summary>
 		public static string Root
 		{
 			get
 			{
+				if (System.Environment.GetEnvironmentVariable("PROPTO_ROOT") != null)
+					return System.Environment.GetEnvironmentVariable("PROPTO_ROOT");
 				string dir = Path.GetDirectoryName(typeof(Db).Assembly.Location);
 				while (!File.Exists(Path.Combine(dir, "ProPTO.sln")))
 					dir = Path.GetDirectoryName(dir);
