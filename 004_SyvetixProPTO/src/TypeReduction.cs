@@ -261,13 +261,17 @@ namespace Syvetix.ProPTO {
 
         /// <summary>
         /// ArrayList.Sort needs EmpListItem to be comparable. DataSource is set to null first
-        /// because assigning the same ArrayList again would not refresh the list box.
+        /// because assigning the same ArrayList again would not refresh the list box. The
+        /// binding of each list is refreshed too, so it keeps no position past the end of a list
+        /// that became shorter.
         /// </summary>
         private void DataBind() {
             associatedList.Sort();
+            ((CurrencyManager)BindingContext[associatedList]).Refresh();
             listReduce.DataSource = null;
             listReduce.DataSource = associatedList;
             notAssociatedList.Sort();
+            ((CurrencyManager)BindingContext[notAssociatedList]).Refresh();
             listNotReduce.DataSource = null;
             listNotReduce.DataSource = notAssociatedList;
         }
