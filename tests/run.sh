@@ -10,6 +10,7 @@ if ! dotnet build ProPTO.sln -nologo -v q; then
   echo "build failed"; echo "0 passed, 1 failed"; exit 1
 fi
 if ! bash stubs/SqlServer/start.sh "${PROPTO_SQL_PORT:-1433}"; then echo "SQL Server stand-in failed to start"; echo "0 passed, 1 failed"; exit 1; fi
+if ! bash stubs/SupportServer/start.sh "${PROPTO_SUPPORT_PORT:-8733}"; then echo "support server stand-in failed to start"; echo "0 passed, 1 failed"; exit 1; fi
 out=$(mktemp)
 MONO_IOMAP=all timeout 3600 xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
   tests/bin/Debug/net48/ProPTO.Tests.dll -parallel none -noshadow 2>&1 | tee "$out"

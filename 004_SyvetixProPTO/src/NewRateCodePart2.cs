@@ -172,6 +172,9 @@ namespace Syvetix.ProPTO
 
 			laberr.Text = string.Empty;
 
+			// The old rate controls go first, so that resetting the span does not rewrite the
+			// schedules' spans through them.
+			panSentences.Controls.Clear();
 			// set up span stuff, only for the first schedule
 			cbSpanUnits.SelectedIndex = 0;
 			// Only the first schedule feeds the span controls; without one, the unit stays at the
@@ -180,7 +183,6 @@ namespace Syvetix.ProPTO
 				cs.TheCode.InitSpanAndAmount(cbSpanUnits, txtspannum);
 			
 			// time to initialize the schedule sentences
-			panSentences.Controls.Clear();
             // Top-docked controls stack with the last one added on top, so adding in reverse
             // leaves the first schedule at the top of the panel.
             for (int i = cs.TheCode.Schedules.Count - 1; i >= 0 ; i--)

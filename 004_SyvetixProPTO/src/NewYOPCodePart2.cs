@@ -52,14 +52,13 @@ namespace Syvetix.ProPTO
 		{
 			cs = (CreateState)State;
 			laberr.Text = string.Empty;
-			// Both this and InitSpanAndAmount can raise txtspannum_TextChanged, which updates the
-			// rate controls still in the panel before it is rebuilt below; the first schedule
-			// gives the span shown.
+			// The old rate controls go first, so that resetting the span does not rewrite the
+			// schedules' spans through them; the first schedule gives the span shown.
+            this.panSentences.Controls.Clear();
 			cbSpanUnits.SelectedIndex = 0;
 
 			this.cs.TheCode.InitSpanAndAmount(cbSpanUnits, txtspannum);
 
-            this.panSentences.Controls.Clear();
 			//add all the rate sentences.
 			for (int i = cs.TheCode.Schedules.Count - 1;i>=0;i--)
 			{

@@ -1443,6 +1443,9 @@ namespace Syvetix.ProPTO
                 Logger.WriteToLog("Error Retrieving RegistrationInfo from WebService.  Using last know valid RegistrationInfo.", exc);
                 //if you couldnt get a new reglic, get an old one
                 if (!System.IO.File.Exists(localRegPath)) {
+                    labregistration.Text = "Unable to contact Syvetix' authorization servers.";
+                    labregistration.ForeColor = Color.Red;
+                    this.Cursor = Cursors.Default;
                     return;
                 }
     
@@ -1528,7 +1531,7 @@ namespace Syvetix.ProPTO
                 try {
                     RegistryKey hRegKey = Microsoft.Win32.Registry.LocalMachine;
                     try {
-			hRegKey = hRegKey.OpenSubKey("SOFTWARE\\SyveTix", true);
+			hRegKey = hRegKey.OpenSubKey("SOFTWARE\\SyveTix", true) ?? hRegKey.CreateSubKey("SOFTWARE\\SyveTix");
 		    }
 	    	    catch (Exception exc) {
 		        Logger.WriteToLog("Error Key for Proxy settings appears to be missing or inaccessible.", exc);
@@ -1546,6 +1549,7 @@ namespace Syvetix.ProPTO
                     Logger.WriteToLog("Error while saving registry settings.", exc);                    
 		    errorUpdSett = true;
                 }            
+                MainForm.LoadProxy();
             }
 
 	    //update maxcarry
