@@ -10,6 +10,10 @@ if ! dotnet build ProPTO.sln -nologo -v q; then
   echo "build failed"; echo "0 passed, 1 failed"; exit 1
 fi
 if ! bash stubs/SqlServer/start.sh "${PROPTO_SQL_PORT:-1433}"; then echo "SQL Server stand-in failed to start"; echo "0 passed, 1 failed"; exit 1; fi
+# E-mail goes through Debian's python3-aiosmtpd on 127.0.0.1:25 (the ptosettings value smtp names it).
+/usr/bin/python3 -c 'import aiosmtpd' 2>/dev/null || { apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq python3-aiosmtpd >/dev/null; } || { echo "0 passed, 1 failed"; exit 1; }
+smtp_up() { (exec 3<>/dev/tcp/127.0.0.1/25) 2>/dev/null; }
+smtp_up || { setsid nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox /tmp/propto-mail >/tmp/propto-smtp.log 2>&1 </dev/null & for i in $(seq 50); do smtp_up && break; sleep 0.1; done; }
 if ! bash stubs/SupportServer/start.sh "${PROPTO_SUPPORT_PORT:-8733}"; then echo "support server stand-in failed to start"; echo "0 passed, 1 failed"; exit 1; fi
 out=$(mktemp)
 MONO_IOMAP=all timeout 3600 xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \

@@ -559,9 +559,11 @@ namespace Syvetix.ProPTO
 		{
 			rtbTransactionDetails.Text = "";
 			
-			using (Font normalFont = rtbTransactionDetails.SelectionFont)
+			// Neither font is disposed: Mono hands back the instance the controls share and keeps
+			// the fonts given to the text.
+			Font normalFont = rtbTransactionDetails.SelectionFont;
 			{
-				using (Font boldFont = new Font(normalFont.FontFamily, normalFont.Size, FontStyle.Bold))
+				Font boldFont = new Font(normalFont.FontFamily, normalFont.Size, FontStyle.Bold);
 				{
 					foreach(DataRowView drv in listdv)
 					{

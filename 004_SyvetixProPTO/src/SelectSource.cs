@@ -471,6 +471,8 @@ namespace Syvetix.ProPTO
 			// The start date defaults to two weeks before today, at midnight. The end date keeps
 			// whatever value the picker already had.
 			dtStart.Value = DateTime.Now.Date.AddDays(-14);
+			// The page is set up again when the user comes Back to it, so the list is filled anew.
+			listSources.Items.Clear();
 			
 			if(GeneralProperties.AtParks)
 			{
