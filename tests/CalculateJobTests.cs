@@ -75,12 +75,12 @@ namespace ProPTO.Tests
 				Assert.Contains("Commit Successful", Answering(() => Ui.Click(wizard, "btnFinish"), null));
 			}
 
-			Assert.Equal(new[] { "CHEN0003 56", "DAVI0004 16", "ESPO0005 -4" }, Rows("select EMPLOYID, VAC from PTOEMPAV"));
+			Assert.Equal(new[] { "CHEN0003 56", "DAVI0004 16", "ESPO0005 -4" }, Db.Rows("select EMPLOYID, VAC from PTOEMPAV"));
 			Assert.Equal(new[] { "CHEN0003 PTOAccrual VAC CON 16 56 sa", "DAVI0004 PTOAccrual VAC CON 16 16 sa", "ESPO0005 PTOReduction VAC  -4 -4 sa" },
-				Rows("select empid, transtype, ptotypeid, ptocodeid, hours, hoursbalance, userid from ptotransactionhistory where transtype in ('PTOAccrual', 'PTOReduction')"));
+				Db.Rows("select empid, transtype, ptotypeid, ptocodeid, hours, hoursbalance, userid from ptotransactionhistory where transtype in ('PTOAccrual', 'PTOReduction')"));
 			Assert.Equal(new[] { "CHEN0003 5600", "DAVI0004 1600", "ESPO0005 -400" },
-				Rows("select EMPLOYID, VACAVLBL from UPR00100 where EMPLOYID in ('CHEN0003', 'DAVI0004', 'ESPO0005')"));
-			Assert.Empty(Rows("select * from ptotemptransactionhistory"));
+				Db.Rows("select EMPLOYID, VACAVLBL from UPR00100 where EMPLOYID in ('CHEN0003', 'DAVI0004', 'ESPO0005')"));
+			Assert.Empty(Db.Rows("select * from ptotemptransactionhistory"));
 
 			// Each employee whose balance changed gets an e-mail with the new holdings.
 			List<string> sent = new List<string>();
@@ -120,8 +120,8 @@ namespace ProPTO.Tests
 				Calculate(wizard);
 			}
 
-			Assert.Equal(new[] { "CHEN0003" }, Rows("select distinct employeeid from ptocapture"));
-			Assert.Equal(new[] { "CHEN0003 16" }, Rows("select empid, hours from ptotemptransactionhistory where transtype = 'PTOAccrual'"));
+			Assert.Equal(new[] { "CHEN0003" }, Db.Rows("select distinct employeeid from ptocapture"));
+			Assert.Equal(new[] { "CHEN0003 16" }, Db.Rows("select empid, hours from ptotemptransactionhistory where transtype = 'PTOAccrual'"));
 		}
 
 		[Fact]
@@ -156,7 +156,7 @@ namespace ProPTO.Tests
 
 			Assert.Equal(100m, Db.Scalar("select VAC from PTOEMPAV where EMPLOYID = 'CHEN0003'"));
 			Assert.Equal(new[] { "PTOAccrual 16 56", "PTOEdit 44 100" },
-				Rows("select transtype, hours, hoursbalance from ptotransactionhistory where empid = 'CHEN0003' and transtype like 'PTO%' order by transactionid"));
+				Db.Rows("select transtype, hours, hoursbalance from ptotransactionhistory where empid = 'CHEN0003' and transtype like 'PTO%' order by transactionid"));
 			Assert.Equal(10000, Convert.ToInt32(Db.Scalar("select VACAVLBL from UPR00100 where EMPLOYID = 'CHEN0003'")));
 		}
 
@@ -234,29 +234,6 @@ namespace ProPTO.Tests
 			return Directory.Exists(Path.Combine(MailDir, "new")) ? Directory.GetFiles(Path.Combine(MailDir, "new")) : new string[0];
 		}
 
-		/// <summary>
-		/// Each row as its values joined by spaces (decimals without trailing zeros), sorted unless
-		/// the query orders them.
-		/// </summary>
-		private static string[] Rows(string sql)
-		{
-			List<string> rows = new List<string>();
-			using (SqlConnection conn = Db.Open())
-			using (SqlCommand cmd = new SqlCommand(sql, conn))
-			using (SqlDataReader dr = cmd.ExecuteReader())
-			{
-				while (dr.Read())
-				{
-					string[] values = new string[dr.FieldCount];
-					for (int i = 0; i < dr.FieldCount; i++)
-						values[i] = dr[i] is decimal ? ((decimal)dr[i]).ToString("0.####") : Convert.ToString(dr[i]).Trim();
-					rows.Add(string.Join(" ", values));
-				}
-			}
-			if (sql.IndexOf("order by", StringComparison.OrdinalIgnoreCase) < 0)
-				rows.Sort(StringComparer.Ordinal);
-			return rows.ToArray();
-		}
 
 		#endregion
 	}

@@ -52,14 +52,14 @@ namespace ProPTO.Tests
 			// period before is 20 a week; of his 36 regular hours 20 earn 1 hour, 16 wait; his 4
 			// vacation hours come off.
 			Assert.Equal(new[] { "ACKE0001 PER 6", "CHEN0003 VAC 56", "DAVI0004 SICK 4", "ESPO0005 FAM 1", "ESPO0005 VAC -4" },
-				Rows("select EMPLOYID, 'VAC', VAC from PTOTEMP where VAC <> 0 union all select EMPLOYID, 'SICK', SICK from PTOTEMP where SICK <> 0 " +
+				Db.Rows("select EMPLOYID, 'VAC', VAC from PTOTEMP where VAC <> 0 union all select EMPLOYID, 'SICK', SICK from PTOTEMP where SICK <> 0 " +
 					"union all select EMPLOYID, 'PER', PER from PTOTEMP where PER <> 0 union all select EMPLOYID, 'FAM', FAM from PTOTEMP where FAM <> 0"));
 			Assert.Equal(new[] {
 				"ACKE0001 PTOAccrual PER YRS 5.99 YRS 6 6", "CHEN0003 PTOAccrual VAC CON CONST 16 56", "DAVI0004 PTOAccrual SICK RAT 30.60 HPW 4 4",
 				"ESPO0005 PTOAccrual FAM AVG 0.25 HPW OVER 2 WEEKS 1 1", "ESPO0005 PTOReduction VAC   -4 -4" },
-				Rows("select empid, transtype, ptotypeid, ptocodeid, ptoscheduleid, hours, hoursbalance from ptotemptransactionhistory " +
+				Db.Rows("select empid, transtype, ptotypeid, ptocodeid, ptoscheduleid, hours, hoursbalance from ptotemptransactionhistory " +
 					"where transtype in ('PTOAccrual', 'PTOReduction')"));
-			Assert.Equal(new[] { "ESPO0005 AVG 16" }, Rows("select empid, ptocodeid, hoursworked from ptotempunusedtime where hoursworked <> 0"));
+			Assert.Equal(new[] { "ESPO0005 AVG 16" }, Db.Rows("select empid, ptocodeid, hoursworked from ptotempunusedtime where hoursworked <> 0"));
 		}
 
 		[Fact]
@@ -93,7 +93,7 @@ namespace ProPTO.Tests
 			Db.Scalar("insert into ptosettings values ('lastcarried', @p0)", new SqlParameter("@p0", new DateTime(periodEnd.Year - 1, 12, 31).ToShortDateString()));
 			Calculate();
 			Assert.Equal(new[] { "BARR0002 CarryOverAdj SICK -15 15", "BARR0002 CarryOverAdj VAC -60 40" },
-				Rows("select empid, transtype, ptotypeid, hours, hoursbalance from ptotemptransactionhistory"));
+				Db.Rows("select empid, transtype, ptotypeid, hours, hoursbalance from ptotemptransactionhistory"));
 			Assert.Equal(periodEnd.ToShortDateString(), Db.Scalar("select val from ptosettings where name = 'Templastcarried'"));
 
 			// A run after January 1 carries nothing over.
@@ -116,8 +116,8 @@ namespace ProPTO.Tests
 			// The current batch pays Acker and Chen 8 hours of vacation, which take Chen below 0;
 			// Ford's 4 sick hours reduce nothing, as sick pay is not a usage code.
 			Assert.Equal(new[] { "ACKE0001 PTOReduction VAC   -8 12", "CHEN0003 PTOReduction VAC   -8 -3" },
-				Rows("select empid, transtype, ptotypeid, ptocodeid, ptoscheduleid, hours, hoursbalance from ptotemptransactionhistory"));
-			Assert.Equal(new[] { "ACKE0001 12 0", "CHEN0003 -3 0", "FORD0006 0 10" }, Rows("select EMPLOYID, VAC, SICK from PTOTEMP"));
+				Db.Rows("select empid, transtype, ptotypeid, ptocodeid, ptoscheduleid, hours, hoursbalance from ptotemptransactionhistory"));
+			Assert.Equal(new[] { "ACKE0001 12 0", "CHEN0003 -3 0", "FORD0006 0 10" }, Db.Rows("select EMPLOYID, VAC, SICK from PTOTEMP"));
 		}
 
 		[Fact]
@@ -130,14 +130,14 @@ namespace ProPTO.Tests
 			// The period before: 72 regular hours earn 2, 12 wait. Confirmed.
 			Import(periodEnd.AddDays(-14));
 			Calculate();
-			Assert.Equal(new[] { "CHEN0003 CON 12" }, Rows("select empid, ptocodeid, hoursworked from ptotempunusedtime"));
+			Assert.Equal(new[] { "CHEN0003 CON 12" }, Db.Rows("select empid, ptocodeid, hoursworked from ptotempunusedtime"));
 			Db.Scalar("exec ptocommittempdata @userid = 'sa'");
 
 			// The last period: 12 + 80 hours earn 3, 2 wait.
 			Import(periodEnd);
 			Calculate();
 			Assert.Equal(new[] { "PTOAccrual 3 5" }, History("CHEN0003"));
-			Assert.Equal(new[] { "CHEN0003 CON 2" }, Rows("select empid, ptocodeid, hoursworked from ptotempunusedtime"));
+			Assert.Equal(new[] { "CHEN0003 CON 2" }, Db.Rows("select empid, ptocodeid, hoursworked from ptotempunusedtime"));
 		}
 
 		[Fact]
@@ -154,7 +154,7 @@ namespace ProPTO.Tests
 
 			Calculate();
 
-			Assert.Equal(new[] { "CHEN0003 16" }, Rows("select empid, hours from ptotemptransactionhistory where transtype = 'PTOAccrual'"));
+			Assert.Equal(new[] { "CHEN0003 16" }, Db.Rows("select empid, hours from ptotemptransactionhistory where transtype = 'PTOAccrual'"));
 		}
 
 		#region Helpers
@@ -233,33 +233,10 @@ namespace ProPTO.Tests
 		/// </summary>
 		private static string[] History(string empid)
 		{
-			return Rows("select transtype, hours, hoursbalance from ptotemptransactionhistory where empid = '" + empid + "' and transtype in " +
+			return Db.Rows("select transtype, hours, hoursbalance from ptotemptransactionhistory where empid = '" + empid + "' and transtype in " +
 				"('PTOAccrual', 'PTOReduction', 'MaxAdjustment', 'CarryOverAdj') order by transactionid");
 		}
 
-		/// <summary>
-		/// Each row as its values joined by spaces (decimals without trailing zeros), sorted unless
-		/// the query orders them.
-		/// </summary>
-		private static string[] Rows(string sql)
-		{
-			List<string> rows = new List<string>();
-			using (SqlConnection conn = Db.Open())
-			using (SqlCommand cmd = new SqlCommand(sql, conn))
-			using (SqlDataReader dr = cmd.ExecuteReader())
-			{
-				while (dr.Read())
-				{
-					string[] values = new string[dr.FieldCount];
-					for (int i = 0; i < dr.FieldCount; i++)
-						values[i] = dr[i] is decimal ? ((decimal)dr[i]).ToString("0.####") : Convert.ToString(dr[i]).Trim();
-					rows.Add(string.Join(" ", values));
-				}
-			}
-			if (sql.IndexOf("order by", StringComparison.OrdinalIgnoreCase) < 0)
-				rows.Sort(StringComparer.Ordinal);
-			return rows.ToArray();
-		}
 
 		#endregion
 	}

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
@@ -48,6 +50,31 @@ namespace ProPTO.Tests
 			SqlConnection conn = new SqlConnection(ConnectionString);
 			conn.Open();
 			return conn;
+		}
+
+		/// <summary>
+		/// Each row as its values joined by spaces (decimals without trailing zeros), sorted unless
+		/// the query orders them.
+		/// </summary>
+		public static string[] Rows(string sql, params SqlParameter[] args)
+		{
+			List<string> rows = new List<string>();
+			using (SqlConnection conn = Open())
+			using (SqlCommand cmd = new SqlCommand(sql, conn))
+			{
+				cmd.Parameters.AddRange(args);
+				using (SqlDataReader dr = cmd.ExecuteReader())
+					while (dr.Read())
+					{
+						string[] values = new string[dr.FieldCount];
+						for (int i = 0; i < dr.FieldCount; i++)
+							values[i] = dr[i] is decimal ? ((decimal)dr[i]).ToString("0.####") : Convert.ToString(dr[i]).Trim();
+						rows.Add(string.Join(" ", values));
+					}
+			}
+			if (sql.IndexOf("order by", StringComparison.OrdinalIgnoreCase) < 0)
+				rows.Sort(StringComparer.Ordinal);
+			return rows.ToArray();
 		}
 
 		public static object Scalar(string sql, params SqlParameter[] args)

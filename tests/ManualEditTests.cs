@@ -84,20 +84,6 @@ namespace ProPTO.Tests
 			Ui.Click(dialog, "bOK");
 		}
 
-		static List<string> Rows(string sql)
-		{
-			List<string> rows = new List<string>();
-			using (SqlConnection conn = Db.Open())
-			using (SqlCommand cmd = new SqlCommand(sql, conn))
-			using (SqlDataReader r = cmd.ExecuteReader())
-				while (r.Read())
-				{
-					object[] values = new object[r.FieldCount];
-					r.GetValues(values);
-					rows.Add(string.Join(" ", Array.ConvertAll(values, v => v is decimal ? ((decimal)v).ToString("0.##") : v.ToString().Trim())));
-				}
-			return rows;
-		}
 
 		[Fact]
 		public void EditsAreSavedWithHistoryAndComment()
@@ -117,9 +103,9 @@ namespace ProPTO.Tests
 				WithDialogs(() => Ui.Call(form, "menuSave_Click", null, null), dialog => Ui.Click(dialog, "bSave"));
 				Assert.DoesNotContain("*", form.Text);
 			}
-			Assert.Equal(new[] { "ACKE0001 48 10", "BARR0002 20 2.5" }, Rows("select EMPLOYID, VAC, SICK from PTOEMPAV order by EMPLOYID"));
+			Assert.Equal(new[] { "ACKE0001 48 10", "BARR0002 20 2.5" }, Db.Rows("select EMPLOYID, VAC, SICK from PTOEMPAV order by EMPLOYID"));
 			Assert.Equal(new[] { "ACKE0001 VAC 8 48 sa Hours found in the old system", "BARR0002 SICK -2.5 2.5 sa Hours found in the old system" },
-				Rows("select h.empid, h.ptotypeid, h.hours, h.hoursbalance, h.userid, c.comment from ptotransactionhistory h " +
+				Db.Rows("select h.empid, h.ptotypeid, h.hours, h.hoursbalance, h.userid, c.comment from ptotransactionhistory h " +
 					"left join ptoeditcomments c on c.transactionid = h.transactionid where h.transtype = 'PTOEdit' order by h.empid"));
 		}
 
@@ -144,9 +130,9 @@ namespace ProPTO.Tests
 			}
 			// Employees with balances get them in hundredths of hours; the others keep theirs.
 			Assert.Equal(new[] { "ACKE0001 4825 1000", "BARR0002 2000 500", "CHEN0003 4000 1600" },
-				Rows("select EMPLOYID, VACAVLBL, SIKTIMAV from UPR00100 where EMPLOYID < 'D' order by EMPLOYID"));
+				Db.Rows("select EMPLOYID, VACAVLBL, SIKTIMAV from UPR00100 where EMPLOYID < 'D' order by EMPLOYID"));
 			Assert.Equal(new[] { "ACKE0001 4825", "BARR0002 2000", "CHEN0003 4000" },
-				Rows("select EMPID_I, HOURSAVAILABLE_I from TATM1030 where TIMECODE_I = 'VAC' and EMPID_I < 'D' order by EMPID_I"));
+				Db.Rows("select EMPID_I, HOURSAVAILABLE_I from TATM1030 where TIMECODE_I = 'VAC' and EMPID_I < 'D' order by EMPID_I"));
 		}
 
 		[Fact]
@@ -162,9 +148,9 @@ namespace ProPTO.Tests
 			}
 			// SaveEdits writes the history row itself and the comment goes with it; ptoupdatepto
 			// then adds the balance row and no second history row.
-			Assert.Equal(new[] { "CHEN0003 0 16" }, Rows("select EMPLOYID, VAC, SICK from PTOEMPAV where EMPLOYID = 'CHEN0003'"));
+			Assert.Equal(new[] { "CHEN0003 0 16" }, Db.Rows("select EMPLOYID, VAC, SICK from PTOEMPAV where EMPLOYID = 'CHEN0003'"));
 			Assert.Equal(new[] { "CHEN0003 SICK 16 16 sa Hours found in the old system" },
-				Rows("select h.empid, h.ptotypeid, h.hours, h.hoursbalance, h.userid, c.comment from ptotransactionhistory h " +
+				Db.Rows("select h.empid, h.ptotypeid, h.hours, h.hoursbalance, h.userid, c.comment from ptotransactionhistory h " +
 					"left join ptoeditcomments c on c.transactionid = h.transactionid"));
 		}
 

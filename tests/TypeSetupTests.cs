@@ -105,23 +105,6 @@ namespace ProPTO.Tests
 			classes.SelectedIndex = ((DataTable)classes.DataSource).Rows.IndexOf(((DataTable)classes.DataSource).Rows.Cast<DataRow>().First(r => r["ID"].ToString().Trim() == id));
 		}
 
-		static string[] Rows(string sql, params SqlParameter[] args)
-		{
-			List<string> rows = new List<string>();
-			using (SqlConnection conn = Db.Open())
-			using (SqlCommand cmd = new SqlCommand(sql, conn))
-			{
-				cmd.Parameters.AddRange(args);
-				using (SqlDataReader dr = cmd.ExecuteReader())
-					while (dr.Read())
-					{
-						object[] values = new object[dr.FieldCount];
-						dr.GetValues(values);
-						rows.Add(string.Join(" ", values.Select(v => v is decimal ? ((decimal)v).ToString("0.##") : v.ToString().Trim())));
-					}
-			}
-			return rows.ToArray();
-		}
 
 		[Fact]
 		public void MaximumAndReductionCodeForVacationAreSavedAndShownAgain()
@@ -145,8 +128,8 @@ namespace ProPTO.Tests
 					Ui.Click(r, "bAdd");
 				});
 				Assert.Empty(messages);
-				Assert.Equal(new[] { "VAC HOURLY 0 5 80" }, Rows("select * from ptomaxes"));
-				Assert.Equal(new[] { "VAC VAC" }, Rows("select * from ptousagecodes"));
+				Assert.Equal(new[] { "VAC HOURLY 0 5 80" }, Db.Rows("select * from ptomaxes"));
+				Assert.Equal(new[] { "VAC VAC" }, Db.Rows("select * from ptousagecodes"));
 
 				// Opened again, both dialogs show what was saved.
 				Modal<maxes>(() => Ui.Click(edit, "bMaxes"), m =>
@@ -186,9 +169,9 @@ namespace ProPTO.Tests
 
 			// Chen had 40 hours, Davis had no balance yet.
 			Assert.Equal(new[] { "Success" }, messages);
-			Assert.Equal(new[] { "CHEN0003 48", "DAVI0004 8" }, Rows("select EMPLOYID, VAC from PTOEMPAV order by EMPLOYID"));
+			Assert.Equal(new[] { "CHEN0003 48", "DAVI0004 8" }, Db.Rows("select EMPLOYID, VAC from PTOEMPAV order by EMPLOYID"));
 			Assert.Equal(new[] { "CHEN0003 PTOAccrual VAC 8 48 sa", "DAVI0004 PTOAccrual VAC 8 8 sa" },
-				Rows("select empid, transtype, ptotypeid, hours, hoursbalance, userid from ptotransactionhistory where transdate = @p0 order by empid", new SqlParameter("@p0", DateTime.Today)));
+				Db.Rows("select empid, transtype, ptotypeid, hours, hoursbalance, userid from ptotransactionhistory where transdate = @p0 order by empid", new SqlParameter("@p0", DateTime.Today)));
 		}
 
 		[Fact]
@@ -207,9 +190,9 @@ namespace ProPTO.Tests
 			// Half of the hourly employees' vacation is kept; Gray has no balance, Acker is salaried
 			// and sick time is another type.
 			Assert.Equal(new[] { "Success" }, messages);
-			Assert.Equal(new[] { "ACKE0001 100 0", "CHEN0003 20 12", "DAVI0004 5 0" }, Rows("select EMPLOYID, VAC, SICK from PTOEMPAV order by EMPLOYID"));
+			Assert.Equal(new[] { "ACKE0001 100 0", "CHEN0003 20 12", "DAVI0004 5 0" }, Db.Rows("select EMPLOYID, VAC, SICK from PTOEMPAV order by EMPLOYID"));
 			Assert.Equal(new[] { "CHEN0003 CarryOverAdj VAC -20 20", "DAVI0004 CarryOverAdj VAC -5 5" },
-				Rows("select empid, transtype, ptotypeid, hours, hoursbalance from ptotransactionhistory order by empid"));
+				Db.Rows("select empid, transtype, ptotypeid, hours, hoursbalance from ptotransactionhistory order by empid"));
 		}
 
 		[Fact]
@@ -234,7 +217,7 @@ namespace ProPTO.Tests
 					Ui.Find<ComboBox>(co, "cbCarryExpDateId").SelectedValue = "CALYR";
 					Ui.Click(co, "btnOk");
 				});
-				Assert.Equal(new[] { "SICK ALL 0 5 CALYR 40 A", "SICK SALARY 5 99 CALYR 50 P" }, Rows("select * from ptocarries order by begyear"));
+				Assert.Equal(new[] { "SICK ALL 0 5 CALYR 40 A", "SICK SALARY 5 99 CALYR 50 P" }, Db.Rows("select * from ptocarries order by begyear"));
 				Assert.Equal("CALYR", Db.Scalar("select carryoverexpstartdateid from ptotypes where typeid = 'SICK'"));
 
 				// Opened again, the rules are shown with their date and kind; the first is deleted.
@@ -248,7 +231,7 @@ namespace ProPTO.Tests
 					Ui.Click(co, "btnDelete");
 					Assert.Equal("CALYR", Ui.Find<ComboBox>(co, "cbCarryExpDateId").SelectedValue);
 				});
-				Assert.Equal(new[] { "SICK SALARY 5 99 CALYR 50 P" }, Rows("select * from ptocarries"));
+				Assert.Equal(new[] { "SICK SALARY 5 99 CALYR 50 P" }, Db.Rows("select * from ptocarries"));
 			}
 			Assert.Empty(messages);
 		}
