@@ -37,13 +37,7 @@ namespace ProPTO.Tests
 			MainForm.UserName = Db.User;
 			MainForm.DBCatalog = Db.Company;
 			MainForm.SetIntegrationModuleFromString("P");
-			MainForm.settings = new Settings();
-			ServiceProRegistrationInfo info = new ServiceProRegistrationInfo();
-			info.companyid = 1;
-			info.maxemps = 1000;
-			info.expires = DateTime.Today.AddYears(1);
-			foreach (KeyValuePair<string, object> f in new Dictionary<string, object> { { "verifiedPRI", info }, { "valid", true }, { "preload", false } })
-				typeof(Settings).GetField(f.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(MainForm.settings, f.Value);
+			MainForm.settings = Licence.Passed();
 
 			Db.Scalar("insert into ptocodes (codeid, description, typeid, ruletypeid, startdateid, startmodifier, usestartmodifier, hoursperday, isincremental, " +
 				"startdateinstance, enddateid, enddateinstance) values ('CON', 'Hourly vacation', 'VAC', 'CONST', 'HIRE', 0, 0, 8, 0, 0, 'HIRE', 99)");

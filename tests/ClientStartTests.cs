@@ -14,21 +14,6 @@ namespace ProPTO.Tests
 	/// </summary>
 	public class ClientStartTests
 	{
-		/// <summary>
-		/// Sets what a passed licence check leaves in the shared Settings: the registration info
-		/// and the valid flag, with the check itself already done.
-		/// </summary>
-		static void PassedLicence(Settings settings)
-		{
-			ServiceProRegistrationInfo info = new ServiceProRegistrationInfo();
-			info.companyid = 1;
-			info.maxemps = 1000;
-			info.expires = DateTime.Today.AddYears(1);
-			Type t = typeof(Settings);
-			t.GetField("verifiedPRI", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, info);
-			t.GetField("valid", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, true);
-			t.GetField("preload", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false);
-		}
 
 		[Fact]
 		public void MainWindowOpensOnTheCompanyWithTheModuleFromItsSettings()
@@ -47,8 +32,7 @@ namespace ProPTO.Tests
 			using (SqlCommand cmd = new SqlCommand("SELECT val FROM ptosettings WHERE name='module'", MainForm.Connection1))
 				MainForm.SetIntegrationModuleFromString(cmd.ExecuteScalar().ToString());
 
-			MainForm.settings = new Settings();
-			PassedLicence(MainForm.settings);
+			MainForm.settings = Licence.Passed();
 
 			using (MainForm form = new MainForm("MENU", "False~" + Db.Server + "~" + Db.Company + "~" + Db.User + "~" + Db.Password + "~MENU"))
 			{

@@ -73,8 +73,7 @@ namespace ProPTO.Tests
 		{
 			Db.Reset();
 			Connected();
-			MainForm.settings = new Settings();
-			PassedLicence(MainForm.settings);
+			MainForm.settings = Licence.Passed();
 
 			// GP's pay run is still writing its rows for the user: some now, more after 5 s.
 			string insert = "INSERT INTO UPR10209 (USERID, BACHNUMB, EMPLOYID) VALUES ('sa', 'PAYRUN', 'ACKE0001')";
@@ -122,17 +121,5 @@ namespace ProPTO.Tests
 			return timer;
 		}
 
-		/// <summary>What a passed licence check leaves in the shared Settings (as ClientStartTests).</summary>
-		static void PassedLicence(Settings settings)
-		{
-			ServiceProRegistrationInfo info = new ServiceProRegistrationInfo();
-			info.companyid = 1;
-			info.maxemps = 1000;
-			info.expires = DateTime.Today.AddYears(1);
-			Type t = typeof(Settings);
-			t.GetField("verifiedPRI", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, info);
-			t.GetField("valid", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, true);
-			t.GetField("preload", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false);
-		}
 	}
 }

@@ -25,16 +25,7 @@ namespace ProPTO.Tests
 			MainForm.UserName = Db.User;
 			MainForm.DBCatalog = Db.Company;
 			MainForm.Module = IntegrationModule.Payroll;
-			// What a passed licence check leaves (as in ClientStartTests).
-			MainForm.settings = new Settings();
-			ServiceProRegistrationInfo info = new ServiceProRegistrationInfo();
-			info.companyid = 1;
-			info.maxemps = 1000;
-			info.expires = DateTime.Today.AddYears(1);
-			Type t = typeof(Settings);
-			t.GetField("verifiedPRI", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(MainForm.settings, info);
-			t.GetField("valid", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(MainForm.settings, true);
-			t.GetField("preload", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(MainForm.settings, false);
+			MainForm.settings = Licence.Passed();
 		}
 
 		/// <summary>

@@ -45,15 +45,7 @@ namespace ProPTO.Tests
 			MainForm.Connection2 = GreatPlains.GetSqlConnection(Db.Server, Db.Company, Db.User, Db.Password);
 			MainForm.UserName = Db.User;
 			MainForm.DBCatalog = Db.Company;
-			MainForm.settings = new Settings();
-			ServiceProRegistrationInfo info = new ServiceProRegistrationInfo();
-			info.companyid = 1;
-			info.maxemps = 1000;
-			info.expires = DateTime.Today.AddYears(1);
-			BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
-			typeof(Settings).GetField("verifiedPRI", f).SetValue(MainForm.settings, info);
-			typeof(Settings).GetField("companyid", f).SetValue(MainForm.settings, info.companyid);
-			typeof(Settings).GetField("valid", f).SetValue(MainForm.settings, true);
+			MainForm.settings = Licence.Passed();
 		}
 
 		[Fact]
