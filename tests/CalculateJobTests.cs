@@ -91,6 +91,25 @@ namespace ProPTO.Tests
 		}
 
 		[Fact]
+		public void TheCheckWorkTableGetsTheNewBalancePlusThisRunsVacationPay()
+		{
+			using (CalculateWizard wizard = new CalculateWizard())
+			{
+				wizard.Show();
+				Ui.Find<ComboBox>(wizard, "listSources").SelectedIndex = 0;
+				Ui.Click(wizard, "btnNext");
+				Calculate(wizard);
+				Ui.Click(wizard, "btnNext");
+				Ui.Click(wizard, "btnNext");
+				Answering(() => Ui.Click(wizard, "btnFinish"), null);
+			}
+
+			// The current checks pay Chen 8 hours of vacation (UPR10203), which GP takes off the work table's balance.
+			Assert.Equal(new[] { "CHEN0003 4800 5600", "DAVI0004 1600 1600" },
+				Db.Rows("select e.EMPLOYID, e.VACAVLBL, w.VACAVLBL from UPR00100 e join UPR10202 w on w.EMPLOYID = e.EMPLOYID where e.EMPLOYID in ('CHEN0003', 'DAVI0004')"));
+		}
+
+		[Fact]
 		public void ARangeWithoutChecksKeepsTheWizardOnSelectSource()
 		{
 			using (CalculateWizard wizard = new CalculateWizard())

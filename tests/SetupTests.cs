@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
@@ -10,12 +11,12 @@ namespace ProPTO.Tests
 {
 	/// <summary>
 	/// The setup job behind the key check: the state KeyandServer leaves, then PickDB, LocatePackage
-	/// and ConfigureGP as ProPTOCustom hosts them.
+	/// and ConfigureGP as ProPTOCustom hosts them; then the uninstall.
 	/// </summary>
 	public class SetupTests
 	{
 		[Fact]
-		public void PickDbLoadsTheScriptAndConfigureGpSetsUpTheGpFolder()
+		public void PickDbLoadsTheScriptConfigureGpSetsUpTheGpFolderAndUninstallRemovesTheAddOnsFiles()
 		{
 			Db.Reset();
 			Db.Scalar("DROP TABLE ptosettings");
@@ -49,6 +50,11 @@ namespace ProPTO.Tests
 				Assert.True(File.Exists(Path.Combine(gpDir, "ProPTO8.cnk")));
 				Assert.Equal(new[] { installDir + "\\PTOClient.exe", installDir + "\\CenterControl.exe" }, File.ReadAllLines(Path.Combine(gpDir, "ProPTOPath.dat")));
 			}
+
+			// The installer's Uninstall, as InstallUtil /u runs it, finds the files whatever their case.
+			new CustomInstaller().Uninstall(new Hashtable());
+			Assert.False(File.Exists(Path.Combine(gpDir, "ProPTO8.cnk")));
+			Assert.False(File.Exists(Path.Combine(gpDir, "ProPTOPath.dat")));
 		}
 	}
 }

@@ -3,8 +3,8 @@
 # Prints a last line "N passed, N failed".
 set -uo pipefail
 cd "$(dirname "$0")/.."
-if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
-  apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y mono-devel xvfb || { echo "0 passed, 1 failed"; exit 1; }
+if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || ! dpkg -s fonts-urw-base35 >/dev/null 2>&1; then
+  apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y mono-devel xvfb fonts-urw-base35 || { echo "0 passed, 1 failed"; exit 1; }
 fi
 if ! dotnet build ProPTO.sln -nologo -v q; then
   echo "build failed"; echo "0 passed, 1 failed"; exit 1

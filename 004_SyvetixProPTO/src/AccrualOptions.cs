@@ -226,7 +226,7 @@ namespace Syvetix.ProPTO
 				using( GSSqlDataReader r = SqlUtils.GetReader( sql, MainForm.Connection1 ) )
 				{
 					while( r.Read() )
-						hash.Add( r.GetString( "EMPLOYID" ), r.GetString( "PAYTYPE" )=="8" ? "VAC" : "SICK", r.GetDecimal( "UNTSTOPY" ) );
+						hash.Add( r.GetString( "EMPLOYID" ).Trim(), r.GetString( "PAYTYPE" )=="8" ? "VAC" : "SICK", r.GetDecimal( "UNTSTOPY" ) );
 				}
 			}
 			catch( Exception exc )

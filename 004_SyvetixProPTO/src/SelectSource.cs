@@ -117,7 +117,7 @@ namespace Syvetix.ProPTO
             // 
             // dtStart
             // 
-            this.dtStart.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
+            this.dtStart.Format = System.Windows.Forms.DateTimePickerFormat.Short;
             this.dtStart.Location = new System.Drawing.Point(56, 0);
             this.dtStart.Name = "dtStart";
             this.dtStart.Size = new System.Drawing.Size(96, 20);
@@ -125,7 +125,7 @@ namespace Syvetix.ProPTO
             // 
             // dtEnd
             // 
-            this.dtEnd.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
+            this.dtEnd.Format = System.Windows.Forms.DateTimePickerFormat.Short;
             this.dtEnd.Location = new System.Drawing.Point(200, 0);
             this.dtEnd.Name = "dtEnd";
             this.dtEnd.Size = new System.Drawing.Size(96, 20);

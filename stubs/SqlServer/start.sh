@@ -40,7 +40,7 @@ files=("$here/pg_init.sql" "$here/gp_sample.sql" "$dll"); [ -f "$script" ] && fi
 hash=$( { cat "${files[@]}"; date +%F; } | sha1sum | cut -c1-40)
 if [ "$(psu -c "SELECT shobj_description(oid, 'pg_database') FROM pg_database WHERE datname = 'gp_tpl'")" != "$hash" ]; then
   psu -c "DROP DATABASE IF EXISTS gp_new WITH (FORCE)" -c "CREATE DATABASE gp_new OWNER propto"
-  psu -d gp_new -f "$here/pg_init.sql" -c "SELECT tsql.make_db('TWO'); SELECT tsql.make_db('DYNAMICS')" >/dev/null
+  psu -d gp_new -f - -c "SELECT tsql.make_db('TWO'); SELECT tsql.make_db('DYNAMICS')" <"$here/pg_init.sql" >/dev/null
   dotnet "$dll" run --pg "$pgconn=gp_new" --db TWO "$here/gp_sample.sql"
   if [ -f "$script" ]; then dotnet "$dll" run --pg "$pgconn=gp_new" --db TWO "$script"; fi
   psu -c "DROP DATABASE IF EXISTS gp_tpl" -c "ALTER DATABASE gp_new RENAME TO gp_tpl" -c "COMMENT ON DATABASE gp_tpl IS '$hash'"

@@ -67,7 +67,7 @@ namespace Syvetix.ProPTO
 					string path = (string)rkapp.OpenSubKey(name).GetValue("Directory");
 					if(Directory.Exists(path))
 					{
-						string[] files = Directory.GetFiles(path, "propto*");
+						string[] files = Array.FindAll(Directory.GetFiles(path), f => Path.GetFileName(f).StartsWith("propto", StringComparison.OrdinalIgnoreCase));
 						foreach(string f in files)
 						{
 							if(File.Exists(f))
