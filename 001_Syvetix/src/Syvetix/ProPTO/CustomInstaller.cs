@@ -112,6 +112,7 @@ namespace Syvetix.ProPTO
 			{}
 
 			ArrayList contents = new ArrayList();
+			bool moved = false;
 			try
 			{
 				bool changed = false;
@@ -161,6 +162,7 @@ namespace Syvetix.ProPTO
 				{
 					// the backup is what the catch below copies back if rewriting fails
 					File.Move(filename, filename + ".gsbak");
+					moved = true;
 				}
 				catch{}
 				using(StreamWriter sw = new StreamWriter(filename))
@@ -174,7 +176,10 @@ namespace Syvetix.ProPTO
 			catch(Exception ex)
 			{
 				ex.ToString();
-				File.Copy(filename + ".gsbak", filename);
+				if(moved)
+				{
+					File.Copy(filename + ".gsbak", filename, true);
+				}
 			}
 		}
 	}
