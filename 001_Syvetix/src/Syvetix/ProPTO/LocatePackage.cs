@@ -194,13 +194,14 @@ namespace Syvetix.ProPTO
 						// here avoids duplicate entries.
 						if (version == "Dynamics" || version == "eEnterprise")
 							continue;
-						if (version == "Great Plains")
+						decimal vers;
+						Microsoft.Win32.RegistryKey inst = rk.OpenSubKey(version + "\\Install");
+						if (inst != null && decimal.TryParse(version, out vers))
 						{
-							decimal vers = decimal.Parse(version);
 							if (vers >= 7.0m)
 							{
-								string instpath = rk.OpenSubKey(version + "\\Install").GetValue("AppPath").ToString();
-								listpack.Items.Add(new Package("Great Plains", vers, instpath, (string)rk.OpenSubKey(version + "\\Install").GetValue("DatabaseType")));
+								string instpath = inst.GetValue("AppPath").ToString();
+								listpack.Items.Add(new Package("Great Plains", vers, instpath, (string)inst.GetValue("DatabaseType")));
 								continue;
 							}
 						}
