@@ -194,11 +194,14 @@ DateTime checkEndDate, decimal earnAmount1, SqlConnection scon)
 					{
 						// First accruals use base plus interim hours capped at 40; 30 base and 20
 						// interim with 30 about to accrue gives 1 per hour times 40, so 40.
-						decimal perHour = aboutToAccrue / AvgHoursWorkedPerWeek;
 						decimal combinedHours = AvgHoursWorkedPerWeek + IntrHoursWorkedPerWeek;
 						combinedHours = combinedHours > 40 ? 40 : combinedHours;
 
-						aboutToAccrue = perHour * combinedHours;
+						if (AvgHoursWorkedPerWeek != 0)
+						{
+							decimal perHour = aboutToAccrue / AvgHoursWorkedPerWeek;
+							aboutToAccrue = perHour * combinedHours;
+						}
 						if (combinedHours < 15)
 						{
 							aboutToAccrue = 0;
