@@ -110,7 +110,7 @@ namespace Syvetix.ProPTO.Calculator
                 // Collects each active employee's eligible work-code hours from check history in
                 // the four-week window, plus the matching current-check units from UPR10203.
                 // FirstCheck is selected but never read below.
-                string query = "select hist.EMPLOYID, hist.PAYROLCD, sum(hist.UNTSTOPY) as HistHours, max(checks.UNTSTOPY) as CheckHours, max(emps.EMPLCLAS) as EmplClas, max(emps.STRTDATE) as StartDate, max(emps.BENADJDATE) as BENADJDATE ,(select top 1 hist2.TRXBEGDT from upr30300 hist2 where hist2.EMPLOYID = hist.EMPLOYID order by hist2.TRXENDDT) as FirstCheck from UPR30300  hist inner join UPR00100 emps on hist.EMPLOYID = emps.EMPLOYID left join upr10203 checks on checks.EMPLOYID = hist.EMPLOYID and checks.PAYRCORD = hist.PAYROLCD where hist.CHEKDATE >= @startdate and hist.CHEKDATE < @enddate and exists(select * from ptoeligibleworkcodes ele where hist.PAYROLCD = ele.workcode ) and emps.INACTIVE = 0 group by hist.EMPLOYID, hist.PAYROLCD order by hist.EMPLOYID";
+                string query = "select hist.EMPLOYID, hist.PAYROLCD, sum(hist.UNTSTOPY) as HistHours, max(checks.UNTSTOPY) as CheckHours, max(emps.EMPLCLAS) as EmplClas, max(emps.STRTDATE) as StartDate, max(emps.BENADJDATE) as BENADJDATE ,(select top 1 hist2.TRXBEGDT from upr30300 hist2 where hist2.EMPLOYID = hist.EMPLOYID order by hist2.TRXENDDT) as FirstCheck from UPR30300  hist inner join UPR00100 emps on hist.EMPLOYID = emps.EMPLOYID left join (select EMPLOYID, PAYRCORD, sum(UNTSTOPY) as UNTSTOPY from upr10203 group by EMPLOYID, PAYRCORD) checks on checks.EMPLOYID = hist.EMPLOYID and checks.PAYRCORD = hist.PAYROLCD where hist.CHEKDATE >= @startdate and hist.CHEKDATE < @enddate and exists(select * from ptoeligibleworkcodes ele where hist.PAYROLCD = ele.workcode ) and emps.INACTIVE = 0 group by hist.EMPLOYID, hist.PAYROLCD order by hist.EMPLOYID";
 
                 SqlCommand queryCmd = new SqlCommand(query, scon);
                 queryCmd.Parameters.AddWithValue("@startdate", startingfourWeekIncludedDate.Date);
@@ -641,10 +641,10 @@ namespace Syvetix.ProPTO.Calculator
                             ovtktt = hours;
                             break;
                         case "OVTPAY":
-                            ovt = hours;
+                            ovt += hours;
                             break;
                         case "SCHHRS":
-                            ovt = hours;
+                            ovt += hours;
                             break;
                     }
                 }
