@@ -102,6 +102,8 @@ namespace Syvetix.ProPTO.Calculator
 						decimal move = aboutToAccrue + (decimal)htBalances[empid, HourlyAccrualType];
 						CreateEditTransaction(empid, HourlyIssuedType, move, scon);
 						CreateEditTransaction(empid, HourlyAccrualType, -1*move, scon);
+						if((DateTime)htFirst40hrEditDates[empid]==SqlUtils.DateMinValue)
+							htFirst40hrEditDates[empid] = checkEndDate;
 					}
 				}
 				else
@@ -119,8 +121,8 @@ namespace Syvetix.ProPTO.Calculator
 				}
 
 
-				// The accrual is still returned in full. The transfer was written against the
-				// cached balance.
+				// The accrual is still returned in full, and the cached balance takes it too.
+				htBalances[empid, HourlyAccrualType] = (decimal)htBalances[empid, HourlyAccrualType] + aboutToAccrue;
 				return aboutToAccrue;
 			}
 
@@ -395,9 +397,11 @@ namespace Syvetix.ProPTO.Calculator
 			
 			cmd.Parameters.Add(cmd.CreateParameter());
 			cmd.Parameters[1].ParameterName="@" + desttypeid;
-			cmd.Parameters[1].Value=(decimal)htBalances[empid, desttypeid] + hours;
+			decimal newBalance = (decimal)htBalances[empid, desttypeid] + hours;
+			cmd.Parameters[1].Value=newBalance;
 
 			cmd.ExecuteNonQuery();
+			htBalances[empid, desttypeid] = newBalance;
 
 		}
 		#endregion
