@@ -23,7 +23,8 @@ namespace Syvetix.ProPTO.Calculator
 
         public override decimal AlterActualHoursIssued(decimal aboutToAccrue, string ptocode, string empid, DateTime collectionStart, DateTime checkEndDate, decimal earnAmount1, SqlConnection scon)
         {
-            // A zero earnAmount1 throws DivideByZeroException here.
+            // A zero earnAmount1 gives no hours to measure, so the accrual is left as it is.
+            if (earnAmount1 == 0) return aboutToAccrue;
             decimal hoursToAlter = aboutToAccrue / earnAmount1;
             // Below 30 hours nothing accrues, and above 40 accrual is capped at 40 hours times the
             // rate. For example, at rate 0.05 with 50 hours, 2.5 becomes 2.0.
