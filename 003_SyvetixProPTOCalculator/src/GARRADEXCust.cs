@@ -254,6 +254,7 @@ namespace Syvetix.ProPTO.Calculator
             catch (Exception ex)
             {
                 Logger.WriteToLog("error attempting to update " + empid + " " + desttypeid + " balance to " + hours + " in GARRADEX Custom module.", ex);
+                throw;
             }
         }
 
