@@ -73,15 +73,14 @@ namespace Syvetix.ProPTO.Calculator
                     //for EXEMPT employees we add the hours back, since it was subtracted
                     //for NON-EX employees we remove the hours since we don't get these hours
                     int NumberOfMonths = 0;
-                    // This month count is not parenthesised, so it holds 11*year plus the month
-                    // difference instead of the whole months spanned. It is also the divisor
-                    // below, so a value of zero would throw.
-                    int numberOfMonthsInYear = 12 * checkEndDate.Year - collectionStart.Year + checkEndDate.Month - collectionStart.Month;
+                    // This month count holds the whole months spanned, counting both the start and
+                    // end months. It is also the divisor below, so a value of zero would throw.
+                    int numberOfMonthsInYear = 12 * (checkEndDate.Year - collectionStart.Year) + checkEndDate.Month - collectionStart.Month + 1;
 
-                    // Exempt employees count Feb, Jul and Oct from the start month on. Non-exempt
-                    // employees count Apr and Oct. Any other employment type counts nothing and
-                    // keeps the accrual unchanged.
-                    for (int month = collectionStart.Month; (month <= Math.Min(12, 12 * checkEndDate.Year - collectionStart.Year + checkEndDate.Month)); month++)
+                    // Exempt employees count Feb, Jul and Oct from the start month to the end month,
+                    // December at most. Non-exempt employees count Apr and Oct. Any other
+                    // employment type counts nothing and keeps the accrual unchanged.
+                    for (int month = collectionStart.Month; (month <= Math.Min(12, 12 * (checkEndDate.Year - collectionStart.Year) + checkEndDate.Month)); month++)
                     {
                         if (ExemptTypes.Contains(EmpDat[empid].EmploymentType) && (month == 2 || month == 7 || month == 10))
                         {
