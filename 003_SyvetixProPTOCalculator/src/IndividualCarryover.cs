@@ -85,8 +85,8 @@ namespace Syvetix.ProPTO.Calculator
             {
                 GSUtils.Logger.WriteToLog(e, "Error while getting check start date for " + empid + ", using existing lastcarried date.");
             }
-            // The fallback ignores lastcarried and returns the global check date.
-            return ProPTOCalculator.CheckDate.ToShortDateString();
+            // The fallback keeps the existing lastcarried date.
+            return lastcarried;
         }
 
         public override bool DoPartialCarryOver
