@@ -40,6 +40,7 @@ namespace Syvetix.ProPTO.Calculator
 		Hashtable htCurrentType;
 		Hashtable htOldClass;
 		Hashtable htOldType;
+		Hashtable htEditedBalances;
 
 		public JALVELORCustomization()
 		{
@@ -267,11 +268,11 @@ namespace Syvetix.ProPTO.Calculator
 						if(overflow<aboutToAccrue)
 							return aboutToAccrue - overflow;
 						// Overflow can exceed the accrual when the balance was already over the
-						// cap. Here the accrual is dropped and the extra is written as an edit on
-						// PFMLA.
+						// cap. Here the accrual is dropped and the extra is removed from PFMLA
+						// by an edit.
 						if(overflow>aboutToAccrue)
 						{
-							CreateAccrualTransaction(empid, PFMLAtype, overflow-aboutToAccrue, scon);
+							CreateAccrualTransaction(empid, PFMLAtype, new decimal(-1)*(overflow-aboutToAccrue), scon);
 							return 0;
 						}
 						return 0;
@@ -409,6 +410,7 @@ namespace Syvetix.ProPTO.Calculator
 			htBalances = new HashDouble();
 			htOldClass = new Hashtable();
 			htOldType = new Hashtable();
+			htEditedBalances = new Hashtable();
 			
 			SqlCommand cmd = new SqlCommand(s, scon);
 			
@@ -507,6 +509,8 @@ namespace Syvetix.ProPTO.Calculator
 		private decimal GetEmployeeBalance(string type)
 		{
 			decimal balance = 0;
+			if(htEditedBalances.ContainsKey(currentEmpId + "|" + type))
+				return (decimal)htEditedBalances[currentEmpId + "|" + type];
 			try
 			{
 				balance = decimal.Parse((string)htBalances[currentEmpId, type]);
@@ -574,8 +578,10 @@ namespace Syvetix.ProPTO.Calculator
 			SqlCommand cmd = new SqlCommand("ptoupdatetemppto", scon);
 			cmd.CommandType = System.Data.CommandType.StoredProcedure;
 			cmd.Parameters.AddWithValue("@empid", empid);
-			cmd.Parameters.AddWithValue("@" + desttypeid, GetEmployeeBalance(desttypeid) + hours);
+			decimal newBalance = GetEmployeeBalance(desttypeid) + hours;
+			cmd.Parameters.AddWithValue("@" + desttypeid, newBalance);
 			cmd.ExecuteNonQuery();
+			htEditedBalances[currentEmpId + "|" + desttypeid] = newBalance;
 		}
 		#endregion
 	}
