@@ -230,10 +230,10 @@ namespace Syvetix.ProPTO.Calculator
         /// <param name="scon">The scon.</param>
         public override void InjectPTOCaptureEntries(SqlConnection scon)
         {
-            // The join is on ptocapture.employeeid = UPR00100.USERDEF1. Rows with no match keep
+            // The join is on ptocapture.employeeid = UPR00100.EMPLOYID. Rows with no match keep
             // their existing employeeclassid.
             string updatePTOCapture =
-                "Update ptocapture set employeeclassid = CASE WHEN USERDEF1 is null THEN employeeclassid ELSE USERDEF1 END from ptocapture left join UPR00100 on ptocapture.employeeid = UPR00100.USERDEF1";
+                "Update ptocapture set employeeclassid = CASE WHEN USERDEF1 is null THEN employeeclassid ELSE USERDEF1 END from ptocapture left join UPR00100 on ptocapture.employeeid = UPR00100.EMPLOYID";
             SqlCommand cmd = new SqlCommand(updatePTOCapture, scon);
             cmd.ExecuteNonQuery();
             return;
@@ -457,12 +457,11 @@ namespace Syvetix.ProPTO.Calculator
             {
                 // The custom month and day are applied in the year of the base date. If the result
                 // falls before the base date it moves to the next year. Example: a base of
-                // 6/1/2020 with custom 3/15 gives 6/1/2021, because the code adds a year to the
-                // base date, not to the custom date.
+                // 6/1/2020 with custom 3/15 gives 3/15/2021.
                 DateTime newDT = new DateTime(dt.Year, customDate.Month, customDate.Day);
                 if (newDT < dt)
                 {
-                    newDT = dt.AddYears(1);
+                    newDT = newDT.AddYears(1);
                 }
                 dt = newDT;
             }
@@ -506,13 +505,12 @@ namespace Syvetix.ProPTO.Calculator
             if (mr != null)
             {
                 // carryMax defaults to -1 when only a maximum row matched and no carry-over row
-                // did. In that case every accrual exceeds it, and res becomes the balance plus the
-                // accrual plus one.
-                if ((aboutToAccrue+currentBal) > mr.carryMax)
+                // did. In that case no carry-over cap is applied.
+                if (mr.carryMax >= 0 && (aboutToAccrue+currentBal) > mr.carryMax)
                 {
-                    // Example: a balance of 70, an accrual of 10 and a carryMax of 72 give 8, not
-                    // the 2 hours of headroom below the cap.
-                    res = currentBal+aboutToAccrue - mr.carryMax;
+                    // Example: a balance of 70, an accrual of 10 and a carryMax of 72 give the
+                    // 2 hours of headroom below the cap.
+                    res = Math.Max(0m, mr.carryMax - currentBal);
                 }
             }
             else {
@@ -795,8 +793,8 @@ namespace Syvetix.ProPTO.Calculator
                     }
                 }
             }
-            // Must run after empData is filled. It indexes empData directly, so a history row for
-            // an unknown employee throws KeyNotFoundException.
+            // Must run after empData is filled. A history row for an unknown employee is
+            // skipped.
             this.FillLastAccumulatorAccrueDates(conn);
         }
 
@@ -817,7 +815,10 @@ namespace Syvetix.ProPTO.Calculator
                     {
                         string empid = dr.GetString(0).Trim();
                         DateTime lastAccDate = dr.GetDateTime(1);
-                        this.empData[empid].LastAccrualDates[ptoTypeID] = lastAccDate;
+                        if (this.empData.ContainsKey(empid))
+                        {
+                            this.empData[empid].LastAccrualDates[ptoTypeID] = lastAccDate;
+                        }
                     }
                 }
 
