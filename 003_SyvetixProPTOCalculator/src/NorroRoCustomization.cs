@@ -37,9 +37,8 @@ namespace Syvetix.ProPTO.Calculator
         {
             if (ti.typeid.ToUpper() != "VAC")
                 return;
-            // Substring test, so any class that is part of this string, including partial ones
-            // such as "FIRE F", also matches.
-            if ("FIRE FSHIFT FSD".IndexOf(empClass) == -1)
+            // Whole-class test against each class in this string.
+            if (Array.IndexOf("FIRE FSHIFT FSD".Split(' '), empClass) == -1)
                 return;
 
             // The type id is put straight into the SQL as a column name; only VAC gets this far.
@@ -66,6 +65,7 @@ namespace Syvetix.ProPTO.Calculator
             catch (Exception e)
             {
                 Logger.WriteToLog("Could not determine current " + ti.typeid + " balance for '" + empid + "'.  Will not alter current custom Max rule for this employee.", e);
+                return;
             }
 
             getavail = new SqlCommand("select sum(hours) as totReduction from ptotemptransactionhistory where empid = @empid and transtype = 'PTOReduction' and ptotypeid = @type", scon);
