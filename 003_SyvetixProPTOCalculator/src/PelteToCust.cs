@@ -392,6 +392,7 @@ namespace Syvetix.ProPTO.Calculator
                         if (amt > 0)
                         {
                             CreateAccrualTransaction(empid, destType, (-1 * amt), scon); //kill the rubbish balance
+                            EmpDat[empid].Balances[destType] -= amt;
                         }
                     }
                 }
@@ -631,9 +632,11 @@ namespace Syvetix.ProPTO.Calculator
                         string empid = sdr.GetString(0).Trim();
                         DateTime accrDate = sdr.GetDateTime(1);
 
-                        // Expects every employee in the history to be in EmpDat; an id that is not
-                        // there throws KeyNotFoundException.
-                        EmpDat[empid].LastAccrualDates[accumCode] = accrDate;
+                        // History rows for ids that are not in EmpDat are skipped.
+                        if (EmpDat.ContainsKey(empid))
+                        {
+                            EmpDat[empid].LastAccrualDates[accumCode] = accrDate;
+                        }
                     }
                 }
             }
