@@ -15,7 +15,7 @@ namespace Syvetix.ProPTO.Calculator
     public class SouthwestCustomization : ICustomPTO
     {
         /// <summary>
-        /// The caches load once per instance; RegisterSupport resets only the balance flag, not the
+        /// The caches load once per run; RegisterSupport resets both the balance flag and the
         /// reductions flag.
         /// </summary>
         bool gotTempReductions = false;
@@ -45,6 +45,7 @@ namespace Syvetix.ProPTO.Calculator
         public override bool RegisterSupport(string dbname, int companyid)
         {
             gotBalances = false;
+            gotTempReductions = false;
             if (companyid == 16540)
                 return true;
 
