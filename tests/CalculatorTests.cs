@@ -37,8 +37,13 @@ namespace ProPTO.Tests
 			// AVGRTE: by the hours per week of the two weeks before the check date in check history.
 			Code("AVG", "FAM", "AVGRTE", "HOUR", new object[] { "0.25 HPW OVER 2 WEEKS", 0, 25, 2, "WEEKS", "HPW", 1, 20, "HOURS", "HOURS" },
 				new object[] { "25.99 HPW OVER 2 WEEKS", 25, 99, 2, "WEEKS", "HPW", 2, 20, "HOURS", "HOURS" });
+			// CONST in scheduled weeks, at most 30 hours a week: a tenth of Barrett's 40-hour week
+			// counts as a tenth of 30 hours, so 3 hours per 80 hours worked.
+			Code("SCH", "EDU", "CONST", "SALY", new object[] { "CONST", 0, 0, 0, null, null, 0.1m, 80, "SCHWKS", "HOURS" });
+			Db.Scalar("update ptocodes set future1 = '30' where codeid = 'SCH'");
 			Assign("CHEN0003", "CON");
 			Assign("DAVI0004", "RAT");
+			Assign("BARR0002", "SCH");
 			Assign("ACKE0001", "YRS");
 			Assign("ESPO0005", "AVG");
 			Db.Scalar("insert into ptousagecodes values ('VAC', 'VAC')");
@@ -51,11 +56,12 @@ namespace ProPTO.Tests
 			// 40 a week, so 80 / 20 = 4. Acker: 20 years, 80 / 80 * 6 = 6. Esposito: 40 hours in the
 			// period before is 20 a week; of his 36 regular hours 20 earn 1 hour, 16 wait; his 4
 			// vacation hours come off.
-			Assert.Equal(new[] { "ACKE0001 PER 6", "CHEN0003 VAC 56", "DAVI0004 SICK 4", "ESPO0005 FAM 1", "ESPO0005 VAC -4" },
+			Assert.Equal(new[] { "ACKE0001 PER 6", "BARR0002 EDU 3", "CHEN0003 VAC 56", "DAVI0004 SICK 4", "ESPO0005 FAM 1", "ESPO0005 VAC -4" },
 				Db.Rows("select EMPLOYID, 'VAC', VAC from PTOTEMP where VAC <> 0 union all select EMPLOYID, 'SICK', SICK from PTOTEMP where SICK <> 0 " +
-					"union all select EMPLOYID, 'PER', PER from PTOTEMP where PER <> 0 union all select EMPLOYID, 'FAM', FAM from PTOTEMP where FAM <> 0"));
+					"union all select EMPLOYID, 'PER', PER from PTOTEMP where PER <> 0 union all select EMPLOYID, 'FAM', FAM from PTOTEMP where FAM <> 0 " +
+					"union all select EMPLOYID, 'EDU', EDU from PTOTEMP where EDU <> 0"));
 			Assert.Equal(new[] {
-				"ACKE0001 PTOAccrual PER YRS 5.99 YRS 6 6", "CHEN0003 PTOAccrual VAC CON CONST 16 56", "DAVI0004 PTOAccrual SICK RAT 30.60 HPW 4 4",
+				"ACKE0001 PTOAccrual PER YRS 5.99 YRS 6 6", "BARR0002 PTOAccrual EDU SCH CONST 3 3", "CHEN0003 PTOAccrual VAC CON CONST 16 56", "DAVI0004 PTOAccrual SICK RAT 30.60 HPW 4 4",
 				"ESPO0005 PTOAccrual FAM AVG 0.25 HPW OVER 2 WEEKS 1 1", "ESPO0005 PTOReduction VAC   -4 -4" },
 				Db.Rows("select empid, transtype, ptotypeid, ptocodeid, ptoscheduleid, hours, hoursbalance from ptotemptransactionhistory " +
 					"where transtype in ('PTOAccrual', 'PTOReduction')"));

@@ -465,8 +465,8 @@ namespace Syvetix.ProPTO
                 if ((code.accruableCap > 0) && (final > (decimal)code.accruableCap))
                 {
                     Syvetix.GSUtils.Logger.WriteToLog("Employee " + empid + " had an average scheduled week of " + final + " but will only be given credit for the maximum of " + code.accruableCap);
-                    // The cap is returned in hours, not divided by 8 like the normal result.
-                    return (decimal)code.accruableCap;
+                    // The cap is divided by 8 like the normal result.
+                    return (decimal)code.accruableCap / 8;
                 }
                 // The minimum is enforced only when a cap is also set.
                 if ((code.accruableCap > 0) && (code.ProRateMin > 0) && (final < code.ProRateMin))
