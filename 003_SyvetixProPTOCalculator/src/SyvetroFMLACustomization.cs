@@ -208,7 +208,7 @@ namespace Syvetix.ProPTO.Calculator
 
             // Decides between update and insert. If the count fails, rowcount stays 0 and an
             // insert is tried.
-            SqlCommand comm = new SqlCommand("Select Count(d1) from ptoempspecific where empid = @empid", conn);
+            SqlCommand comm = new SqlCommand("Select Count(*) from ptoempspecific where empid = @empid", conn);
             comm.Parameters.AddWithValue("@empid", empid);
             int rowcount = 0;
             try
