@@ -32,8 +32,8 @@ namespace Syvetix.ProPTO.Calculator
             try
             {
             string capcmd = null;
-            // One batch reads and deletes the *ALL* rows; the dates come from the first row only.
-            capcmd = "select * from ptocapture where workcode like '*ALL*'; delete from ptocapture where workcode like '*ALL*'";
+            // The *ALL* rows are read here; the dates of the first row are used for the log only.
+            capcmd = "select * from ptocapture where workcode like '*ALL*'";
             DateTime startDate, endDate;
             using (GSSqlDataReader sReader = (GSSqlDataReader)SqlUtils.GetReader(capcmd, scon))
             {
@@ -45,13 +45,16 @@ namespace Syvetix.ProPTO.Calculator
                 else
                 {
                     Logger.WriteToLog("I'm in TorraTia's customization, but i can't find any 'all' entries to dummy up capture data from.");
-                    // With no *ALL* row the delete has still run, and nothing is inserted.
+                    // With no *ALL* row nothing is deleted or inserted.
                     return;
                 }
             }
             // we're going to use the employee's start date and their adjusted benefit start date
             // since bonus relies on both functions.
-            capcmd = "INSERT INTO ptocapture " +
+            capcmd = "DECLARE @ranges TABLE (rstart datetime, rend datetime); " +
+                "INSERT INTO @ranges SELECT DISTINCT DATEADD(day, DATEDIFF(day, 0, transstartdate), 0), DATEADD(day, DATEDIFF(day, 0, transenddate), 0) FROM ptocapture WHERE workcode like '*ALL*'; " +
+                "DELETE FROM ptocapture WHERE workcode like '*ALL*'; " +
+                "INSERT INTO ptocapture " +
                 " SELECT em.[EMPLOYID] as employeeid, " +
                 "em.[EMPLCLAS] as employeeclassid, " +
                 "em.[EMPLOYMENTTYPE] as emptypeid, " +
@@ -61,17 +64,18 @@ namespace Syvetix.ProPTO.Calculator
                 " 1 as daysworked, " +
                 " 1 as weeksworked, " +
                 " 1 as hours, " +
-                " @startdate, " +
-                " @enddate, " +
+                " r.rstart, " +
+                " r.rend, " +
                 " 1 " +
-                "from UPR00100 em where em.INACTIVE = 0";
+                "from UPR00100 em cross join @ranges r where em.INACTIVE = 0";
             // The insert uses the column order of ptocapture, with units of 1 per employee.
-            SqlCommand insertCommand = new SqlCommand(capcmd, scon);
-            insertCommand.Parameters.AddWithValue("@startdate", startDate.Date);
-            insertCommand.Parameters.AddWithValue("@enddate", endDate.Date);
-            // Failures are only logged, so a failed insert after the delete leaves no *ALL* rows
-            // at all.
+            using (SqlTransaction tran = scon.BeginTransaction())
+            {
+            SqlCommand insertCommand = new SqlCommand(capcmd, scon, tran);
+            // Failures are only logged; a failed insert rolls the delete back, keeping the *ALL* rows.
             insertCommand.ExecuteNonQuery();
+            tran.Commit();
+            }
             Logger.WriteToLog("TorraTia customization injected all active employees into ptocapture from " + startDate.ToShortDateString() + " to " + endDate.ToShortDateString() + ".");
 
             }

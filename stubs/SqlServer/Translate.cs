@@ -194,6 +194,8 @@ sealed class Tx : TSqlFragmentVisitor
 						var dp = f.Parameters[0]; Blank(dp.FirstTokenIndex, dp.LastTokenIndex); rep[dp.FirstTokenIndex] = "'" + T[dp.LastTokenIndex].Text.Trim('[', ']').ToLowerInvariant() + "'";
 					}
 					if (name == "datediff_big") rep[f.FunctionName.FirstTokenIndex] = "datediff";
+					// A whole number given as a date counts days from 1900-01-01, as SQL Server's datetime does.
+					if (name is "dateadd" or "datediff") foreach (var p in f.Parameters.Skip(name == "dateadd" ? 2 : 1)) if (p is IntegerLiteral il) Over(p, $"timestamp '1900-01-01' + interval '{il.Value} day'");
 					break;
 				}
 			case ConvertCall cc: Over(cc, Conv(R(cc.Parameter), SqlType.From(cc.DataType), cc.Style)); break;
