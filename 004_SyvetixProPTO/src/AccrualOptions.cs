@@ -283,12 +283,13 @@ namespace Syvetix.ProPTO
 						dyngpvalue = new decimal( 0 );
 						try
 						{
-							// A missing row or a NULL column fails here and the balance stays 0,
-							// and that 0 is still written to the card below.
+							// A missing row or a NULL column fails here and this employee and type
+							// is skipped, so the card keeps its value.
 							dyngpvalue = decimal.Parse( cmd.ExecuteScalar().ToString() );
 						}
 						catch
 						{
+							throw;
 						}
 						Logger.WriteToLog( "\tCurrent amount of PTO was "+dyngpvalue );
 						reductionValue = new decimal( 0 );
