@@ -53,8 +53,8 @@ namespace Syvetix.ProPTO
 		}
 
 		/// <summary>
-		/// Navigation goes ahead unless saving throws. The values are only saved when IsValidValues
-		/// passes.
+		/// Navigation goes ahead unless IsValidValues fails or saving throws. The values are only
+		/// saved when IsValidValues passes.
 		/// </summary>
 		public override bool WizLeavingPage(NavigationDirection nd) 
 		{
@@ -63,6 +63,10 @@ namespace Syvetix.ProPTO
 				if(IsValidValues())
 				{
 					SaveToDb();
+				}
+				else
+				{
+					return false;
 				}
 			}
 			catch(Exception e)
@@ -551,7 +555,7 @@ namespace Syvetix.ProPTO
 			this.dtCustomStartDate.CustomFormat = "MMMM dd";
 			this.dtCustomStartDate.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
 			this.dtCustomStartDate.Location = new System.Drawing.Point(480, 16);
-			this.dtCustomStartDate.MaxDate = new System.DateTime(2000, 12, 12, 0, 0, 0, 0);
+			this.dtCustomStartDate.MaxDate = new System.DateTime(2000, 12, 31, 0, 0, 0, 0);
 			this.dtCustomStartDate.MinDate = new System.DateTime(2000, 1, 1, 0, 0, 0, 0);
 			this.dtCustomStartDate.Name = "dtCustomStartDate";
 			this.dtCustomStartDate.Size = new System.Drawing.Size(120, 20);
