@@ -246,6 +246,9 @@ namespace ProPTO.Tests
 			Ui.Call(cc, "tbEarnAmount1_Leave", null, EventArgs.Empty);
 			Ui.Find<ComboBox>(cc, "cbEarnSpan2").SelectedItem = "Month End";
 			Next();
+			// Back to the sentence and on again keeps its spans.
+			Back();
+			Next();
 			Assert.Contains("earn 4 Hours for every 1 Month End worked.", Ui.Find<Panel>(Page, "panrules").Controls[0].Text);
 			Associations("SALY");
 			Next();

@@ -25,8 +25,8 @@ namespace Syvetix.ProPTO {
             // This call is required by the Windows.Forms Designer.
             InitializeComponent();
             UpdateSchedule(s);
-            cbEarnSpan1.SelectedIndex = 0;
-            cbEarnSpan2.SelectedIndex = 0;
+            if (cbEarnSpan1.SelectedIndex < 0) cbEarnSpan1.SelectedIndex = 0;
+            if (cbEarnSpan2.SelectedIndex < 0) cbEarnSpan2.SelectedIndex = 0;
 
         }
 
@@ -39,10 +39,14 @@ namespace Syvetix.ProPTO {
             // "0".
             tbEarnAmount1.Text = s.EarnAmount1.ToString("0.#######");
             tbEarnAmount2.Text = s.EarnAmount2.ToString("0.#######");
-            cbEarnSpan1.SelectedText = s.EarnSpan1;
+            cbEarnSpan1.SelectedIndexChanged -= new System.EventHandler(this.cbEarnSpan2_SelectedIndexChanged);
+            cbEarnSpan2.SelectedIndexChanged -= new System.EventHandler(this.cbEarnSpan2_SelectedIndexChanged);
+            cbEarnSpan1.SelectedIndex = cbEarnSpan1.FindStringExact(s.EarnSpan1);
             // The second span is stored in a different form from its list text, so it goes through
             // Utils, unlike the first.
-            cbEarnSpan2.SelectedText = Utils.GetTextFromSpan(s.EarnSpan2);
+            cbEarnSpan2.SelectedIndex = cbEarnSpan2.FindStringExact(Utils.GetTextFromSpan(s.EarnSpan2));
+            cbEarnSpan1.SelectedIndexChanged += new System.EventHandler(this.cbEarnSpan2_SelectedIndexChanged);
+            cbEarnSpan2.SelectedIndexChanged += new System.EventHandler(this.cbEarnSpan2_SelectedIndexChanged);
         }
 
         /// <summary> 
