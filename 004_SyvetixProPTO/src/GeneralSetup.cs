@@ -324,13 +324,16 @@ using Syvetix.WizardControl;
 
         private void listExisting_SelectedIndexChanged(object sender, System.EventArgs e)
         {
-            // labExist shows the description of the selected code. The cast expects the list items
-            // to be DataRowView rows from FillUpCodes.
-            labExist.Text = ((DataRowView)this.listExisting.SelectedItem)["description"].ToString();
+            // labExist shows the description of the selected code, a DataRowView row from
+            // FillUpCodes, and is blank when no code is selected.
+            DataRowView row = this.listExisting.SelectedItem as DataRowView;
+            labExist.Text = row == null ? string.Empty : row["description"].ToString();
         }
 
         private void bDelete_Click(object sender, System.EventArgs e)
         {
+            if (listExisting.SelectedValue == null)
+                return;
             DialogResult result = MessageBox.Show(
                 "When you delete a code, it will no long be used to accrue PTO, but any " +
                 "PTO accrued using this code will still be available.  Are you sure you want" +
