@@ -428,8 +428,8 @@ namespace Syvetix.ProPTO
 			// Keeps start dates between txtMax and txtMin years before today, both ends inclusive.
 			// With 2 and 5, someone who started three years ago matches, and so does someone who
 			// started exactly two or exactly five years ago.
-			sql += string.Format(" AND {0} <= DATEADD(Year, {1}, '{2}')", col, "-" + txtMin.Text, DateTime.Now.Date.ToShortDateString());
-			sql += string.Format(" AND {0} >= DATEADD(Year, {1}, '{2}')", col, "-" + txtMax.Text, DateTime.Now.Date.ToShortDateString());
+			sql += string.Format(" AND {0} <= DATEADD(Year, {1}, '{2}')", col, "-" + txtMin.Text, DateTime.Now.Date.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture));
+			sql += string.Format(" AND {0} >= DATEADD(Year, {1}, '{2}')", col, "-" + txtMax.Text, DateTime.Now.Date.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture));
 
 			ArrayList al = new ArrayList();
 			using(GSSqlDataReader reader = SqlUtils.GetReader(sql, MainForm.Connection1))
