@@ -91,8 +91,12 @@ namespace ProPTO.Tests
 					Edit(grid, "ACKE0001", "VAC", "48");
 					Edit(grid, "BARR0002", "SICK", "2.5");
 				}, Comment);
+				// A filter with a wildcard in it that hides every row, then Save and close.
+				Ui.Find<TextBox>(form, "txtFilter").Text = "Z*z";
+				Assert.Equal(0, grid.Rows.Count);
 				WithDialogs(() => Ui.Call(form, "menuSave_Click", null, null), dialog => Ui.Click(dialog, "bSave"));
 				Assert.DoesNotContain("*", form.Text);
+				form.Close();
 			}
 			Assert.Equal(new[] { "ACKE0001 48 10", "BARR0002 20 2.5" }, Db.Rows("select EMPLOYID, VAC, SICK from PTOEMPAV order by EMPLOYID"));
 			Assert.Equal(new[] { "ACKE0001 VAC 8 48 sa Hours found in the old system", "BARR0002 SICK -2.5 2.5 sa Hours found in the old system" },

@@ -415,7 +415,9 @@ namespace Syvetix.ProPTO
 				}
 				catch (Exception e)
 				{
-					e.ToString();
+					Logger.WriteToLog(e, "Error while trying to load the employee PTO holdings.");
+					VisualUtils.ShowError("Professional PTO was unable to load the current employee holdings.", "Load Error");
+					this.BeginInvoke(new MethodInvoker(this.Close));
 				}
 			}
 		}
@@ -424,8 +426,7 @@ namespace Syvetix.ProPTO
 		{
 			// Moving the current cell fires CellEnter, which records an edit still pending on the
 			// cell being left. Only then can changedCells be checked.
-			DataView view = (DataView)this.gridvEdit.DataSource;
-			if (view.Table.Rows.Count > 0)
+			if (gridvEdit.Rows.Count > 0)
 			{
 				gridvEdit.CurrentCell = gridvEdit.Rows[0].Cells[0];
 			}
@@ -442,9 +443,7 @@ namespace Syvetix.ProPTO
 
 		private void menuSave_Click(object sender, System.EventArgs e)
 		{
-			DataView view = (DataView)this.gridvEdit.DataSource;
-			DataTable viewtable = view.Table;
-			if (viewtable.Rows.Count > 0)
+			if (gridvEdit.Rows.Count > 0)
 			{
 				// This moves the current cell so that the last edit is recorded before the changes
 				// are handed to SaveEdits.
@@ -533,7 +532,7 @@ namespace Syvetix.ProPTO
 			string filterexpression = string.Empty;
 			if (this.txtFilter.Text.Trim() != "")
 			{
-				filterexpression += "(LASTNAME LIKE '" + txtFilter.Text.Replace("'", "''") + "%' OR FRSTNAME LIKE '" + txtFilter.Text.Replace("'", "''") + "%' OR EMPLOYID LIKE '" + txtFilter.Text.Replace("'", "''") + "%')";
+				filterexpression += "(LASTNAME LIKE '" + EscapeLikeValue(txtFilter.Text) + "%' OR FRSTNAME LIKE '" + EscapeLikeValue(txtFilter.Text) + "%' OR EMPLOYID LIKE '" + EscapeLikeValue(txtFilter.Text) + "%')";
 				firstfilter = true;
 			}
 			if (!this.miInactive.Checked)
@@ -546,6 +545,27 @@ namespace Syvetix.ProPTO
 				firstfilter = true;
 			}
 			theview.RowFilter = filterexpression;
+		}
+
+		private static string EscapeLikeValue(string value)
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (char c in value)
+			{
+				if (c == '*' || c == '%' || c == '[' || c == ']')
+				{
+					sb.Append('[').Append(c).Append(']');
+				}
+				else if (c == '\'')
+				{
+					sb.Append("''");
+				}
+				else
+				{
+					sb.Append(c);
+				}
+			}
+			return sb.ToString();
 		}
 
 		private void txtFilter_TextChanged(object sender, System.EventArgs e)
