@@ -179,7 +179,7 @@ namespace Syvetix.ProPTO
 			cbSpanUnits.SelectedIndex = 0;
 			// Only the first schedule feeds the span controls; without one, the unit stays at the
 			// first entry.
-			if( cs.TheCode.Schedules != null && cs.TheCode.Schedules[0] != null)
+			if( cs.TheCode.Schedules != null && cs.TheCode.Schedules.Count > 0 && cs.TheCode.Schedules[0] != null)
 				cs.TheCode.InitSpanAndAmount(cbSpanUnits, txtspannum);
 			
 			// time to initialize the schedule sentences
