@@ -140,6 +140,8 @@ namespace ProPTO.Tests
 		[Fact]
 		public void AnAmountChangedInPTODetailsSurvivesTheCommit()
 		{
+			// Ford has a balance and no code, so only the full list shows him.
+			Db.Scalar("insert into PTOEMPAV (EMPLOYID, VAC) values ('FORD0006', 8)");
 			using (CalculateWizard wizard = new CalculateWizard())
 			{
 				wizard.Show();
@@ -158,6 +160,10 @@ namespace ProPTO.Tests
 					Ui.Find<ComboBox>(form, "cbType").SelectedValue = "VAC";
 					Ui.Find<TextBox>(form, "txtAmount").Text = "100";
 					Ui.Call(form, "btnAdd_Click", null, EventArgs.Empty);
+					// From the last row of the full list to the shorter list of changed balances,
+					// which opens on its first row, Chen's.
+					grid.CurrentCell = new DataGridCell(((DataTable)grid.DataSource).Rows.Count - 1, 0);
+					Ui.Find<RadioButton>(form, "rbViewChanged").Checked = true;
 					details = Ui.Find<RichTextBox>(form, "rtbTransactionDetails").Text;
 					Ui.Call(form, "bDone_Click", null, EventArgs.Empty);
 				});

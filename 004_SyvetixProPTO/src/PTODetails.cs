@@ -427,9 +427,18 @@ namespace Syvetix.ProPTO
             empGrid.DataSource = empTotals;
 
             // rowNumber survives reloads, so the same row index stays selected after an update or
-            // a view change.
-            if (rowNumber == -1)
+            // a view change while it is still within the rows loaded.
+            if (rowNumber == -1 || rowNumber >= empTotals.Rows.Count)
                 rowNumber = 0;
+
+            if (empTotals.Rows.Count == 0)
+            {
+                rowNumber = -1;
+                listdv = null;
+                this.cbTransType.DataSource = null;
+                this.rtbTransactionDetails.Text = "";
+                return;
+            }
 
             empGrid.Select(rowNumber);
             ShowDetails();
@@ -515,6 +524,7 @@ namespace Syvetix.ProPTO
 
 			if(empTransactions.Rows.Count == 0)
 			{
+				listdv = null;
 				this.cbTransType.DataSource = null;
 				this.rtbTransactionDetails.Text = "";
 				return;
@@ -668,7 +678,8 @@ namespace Syvetix.ProPTO
 
 		private void ckIncludeInternal_CheckedChanged(object sender, System.EventArgs e)
 		{
-			FillRichText();
+			if (listdv != null)
+				FillRichText();
 		}
 
 		private void bDone_Click(object sender, System.EventArgs e)
