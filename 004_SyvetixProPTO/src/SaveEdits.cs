@@ -333,6 +333,7 @@ namespace Syvetix.ProPTO
 		/// </summary>
 		private void bSave_Click(object sender, System.EventArgs e)
 		{
+			bSave.Enabled = false;
 			pbSave.Value = 0;
 			bNevermind.Visible = false;
 			pbSave.Visible = true;
@@ -532,7 +533,7 @@ namespace Syvetix.ProPTO
 									// The larger balance wins. When neither is positive, the type
 									// whose latest scheduled accrual is more recent wins; with no
 									// accruals the dates stay unparsed and the primary is kept.
-									if (amt2 > vacBalance) 
+									if (amt2 > vacBalance || (amt2 <= 0 && vacBalance <= 0)) 
 									{
 										if (amt2 <= 0 && vacBalance <= 0) 
 										{
@@ -779,7 +780,7 @@ namespace Syvetix.ProPTO
 				}
 			}
 			// The first query also counts PTOEdit rows, but the earliest-date query does not.
-			if (firstAccrDate != theDate) 
+			if (theDate != DateTime.MinValue && firstAccrDate != theDate) 
 			{
 				Logger.WriteToLog("I'm going to use a balance of " + myValue + " for employee " + empid + "'s " + ptotype + " from transaction #" + transID);
 				return myValue;
@@ -893,6 +894,7 @@ namespace Syvetix.ProPTO
 						p = p + sqlp.ParameterName + ": " + sqlp.Value.ToString() + "\r\n";
 					}
 					Logger.WriteToLog(String.Format("Could not save edit... parameters: {0}", p), ee);
+					throw;
 				}
 
 			}
