@@ -563,7 +563,7 @@ namespace Syvetix.ProPTO
 			// the matching filter panels.
 			if (MainForm.Module == IntegrationModule.HR)
 			{
-				listSources.SelectedIndex = 2;
+				listSources.SelectedIndex = listSources.Items.Count - 1;
 			}
 			else
 			{
