@@ -69,12 +69,13 @@ namespace Syvetix.ProPTO
                     // Saved text is restored only when values already has an entry at this index.
                     if(values==null || values.Length < curindex+1)
                     {
-                        values = new string[curindex + 1];
+                        Array.Resize(ref values, curindex + 1);
                     }
                     else
                     {
-                        cb.SelectedText = values[curindex];
+                        cb.SelectedItem = values[curindex];
                     }
+                    cb.SelectedIndexChanged += new EventHandler(tb_TextChanged);
                     curindex++;
                     xpos += cb.Width;
                 }
@@ -101,7 +102,7 @@ namespace Syvetix.ProPTO
                         TextBox tb = new TextBox();
                         if (values == null || values.Length < curindex + 1)
                         {
-                            values = new string[curindex + 1];
+                            Array.Resize(ref values, curindex + 1);
                         }
                         else
                         {
