@@ -1764,15 +1764,18 @@ namespace Syvetix.ProPTO
 
         private void bRollback_Click(object sender, System.EventArgs e) {
             //we're going to loop through all transactions back until X date.
+            SqlTransaction rollbackTrans = null;
             try {
                 this.Cursor = Cursors.WaitCursor;
                 Application.DoEvents();
                 int mintrans = (int)SqlUtils.ExecuteScalar("select min(transactionid) from ptotransactionhistory where transdate > " + SqlUtils.SqlPrep(this.dtRollback.Value.ToShortDateString()), MainForm.Connection1);
+                rollbackTrans = MainForm.Connection2.BeginTransaction();
                 
                 using (GSSqlDataReader sqlr = SqlUtils.GetReader("select * from ptotransactionhistory where transactionid >= " + mintrans + " and transtype not like 'RB%' order by transactionid desc", MainForm.Connection1)) {
                     while (sqlr.Read()) {
                         SqlCommand updater = new SqlCommand();
                         updater.Connection = MainForm.Connection2;
+                        updater.Transaction = rollbackTrans;
 
                         string empid = sqlr.GetString("empid");
                         //determine what type of update it is
@@ -1889,11 +1892,19 @@ namespace Syvetix.ProPTO
                     }
                 }
 
+                rollbackTrans.Commit();
+                rollbackTrans = null;
+
                 SqlUtils.ExecuteNonQuery("update ptosettings set val = " + SqlUtils.SqlPrep(this.dtRollback.Value.ToShortDateString()) + " where name = 'lastcarried'", MainForm.Connection1);
                 VisualUtils.ShowInfo("Rollback completed successfully.", "Rollback completed.");
 
 
             } catch (Exception exc) {
+                if (rollbackTrans != null) {
+                    try {
+                        rollbackTrans.Rollback();
+                    } catch {}
+                }
                 Logger.WriteToLog(exc, "Error rolling back");
                 VisualUtils.ShowError("Professional PTO was unable to complete the roll back operation.", "Rollback Failed");
             } finally {

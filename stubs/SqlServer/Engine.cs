@@ -413,7 +413,7 @@ sealed class Session : IDisposable
 			case SetCommandStatement or SetTransactionIsolationLevelStatement or SetIdentityInsertStatement or SetRowCountStatement or SetStatisticsStatement
 				or GrantStatement or DenyStatement or RevokeStatement or WaitForStatement or SaveTransactionStatement or DbccStatement or CheckpointStatement:
 				return Flow.Next;
-			case BeginTransactionStatement: if (tranCount++ == 0) Exec("BEGIN"); return Flow.Next;
+			case BeginTransactionStatement: if (tranCount == 0) Exec("BEGIN"); tranCount++; return Flow.Next;
 			case CommitTransactionStatement: if (tranCount > 0 && --tranCount == 0) Exec("COMMIT"); return Flow.Next;
 			case RollbackTransactionStatement: if (tranCount > 0) { Exec("ROLLBACK"); tranCount = 0; } return Flow.Next;
 			case ProcedureStatementBody pb when pb is CreateProcedureStatement or AlterProcedureStatement or CreateOrAlterProcedureStatement:
