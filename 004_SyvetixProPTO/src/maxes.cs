@@ -607,7 +607,7 @@ namespace Syvetix.ProPTO
 
     private void comboBox1_SelectedIndexChanged(object sender, System.EventArgs e)
     {
-      this.panCustom.Visible = (cbMaxExpDateId.SelectedValue.ToString() == "CUSTOM");
+      this.panCustom.Visible = (cbMaxExpDateId.SelectedValue != null && cbMaxExpDateId.SelectedValue.ToString() == "CUSTOM");
     }
 
 	  private void btnAdd_Click(object sender, System.EventArgs e)
