@@ -521,8 +521,8 @@ namespace Syvetix.ProPTO
 
             string whereClause = string.Format("WHERE (u.EMPLCLAS IN ({0}) OR u.EMPLOYID IN ({1}))", qClasses.ToString(), qEmps.ToString());
 
-            whereClause += string.Format(" AND {0} <= '{1}'", sqlStartDateField, minStartDate.ToShortDateString());
-            whereClause += string.Format(" AND {0} > '{1}'", sqlStartDateField, maxStartDate.ToShortDateString());
+            whereClause += string.Format(" AND {0} <= '{1}'", sqlStartDateField, minStartDate.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture));
+            whereClause += string.Format(" AND {0} > '{1}'", sqlStartDateField, maxStartDate.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture));
 
             // Check the employment type
             EmpTypeListItem empType = cbEmpType.SelectedItem as EmpTypeListItem;

@@ -434,8 +434,8 @@ namespace Syvetix.ProPTO
                 string sql = "insert into ptocapture (employeeid, employeeclassid, emptypeid, workcode, startdate, adjustedstartdate, daysworked, weeksworked, hours, transstartdate, transenddate, updated) "
                     + "values ('ALL', 'ALL', 1,'*ALL*', '1900-1-1', '1900-1-1', 1,1,1, @transstart, @transend, 1)";
                 SqlCommand insertcmd = new SqlCommand(sql, MainForm.Connection1);
-                insertcmd.Parameters.AddWithValue("@transstart", dtStart.Value.ToShortDateString());
-                insertcmd.Parameters.AddWithValue("@transend", dtEnd.Value.ToShortDateString());
+                insertcmd.Parameters.AddWithValue("@transstart", dtStart.Value.Date);
+                insertcmd.Parameters.AddWithValue("@transend", dtEnd.Value.Date);
                 insertcmd.ExecuteNonQuery();
             }
             else
@@ -631,9 +631,9 @@ namespace Syvetix.ProPTO
 						cmd.Parameters.AddWithValue("@EMPLOYID", "%");
 					}
 				}
-				// Dates are sent as short-date text, so the time of day is dropped.
-				if (cmd.CommandText.Contains("@START")) cmd.Parameters.AddWithValue("@START", dtStart.Value.ToShortDateString());
-				if (cmd.CommandText.Contains("@END")) cmd.Parameters.AddWithValue("@END", dtEnd.Value.ToShortDateString());
+				// Dates are sent without the time of day.
+				if (cmd.CommandText.Contains("@START")) cmd.Parameters.AddWithValue("@START", dtStart.Value.Date);
+				if (cmd.CommandText.Contains("@END")) cmd.Parameters.AddWithValue("@END", dtEnd.Value.Date);
 				string totalname = (string)db.totalnames[i];
 				
 

@@ -1768,7 +1768,7 @@ namespace Syvetix.ProPTO
             try {
                 this.Cursor = Cursors.WaitCursor;
                 Application.DoEvents();
-                int mintrans = (int)SqlUtils.ExecuteScalar("select min(transactionid) from ptotransactionhistory where transdate > " + SqlUtils.SqlPrep(this.dtRollback.Value.ToShortDateString()), MainForm.Connection1);
+                int mintrans = (int)SqlUtils.ExecuteScalar("select min(transactionid) from ptotransactionhistory where transdate > " + SqlUtils.SqlPrep(this.dtRollback.Value.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture)), MainForm.Connection1);
                 rollbackTrans = MainForm.Connection2.BeginTransaction();
                 
                 using (GSSqlDataReader sqlr = SqlUtils.GetReader("select * from ptotransactionhistory where transactionid >= " + mintrans + " and transtype not like 'RB%' order by transactionid desc", MainForm.Connection1)) {
