@@ -558,7 +558,7 @@ namespace Syvetix.ProPTO
 		private void cbCarryExpDateId_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			// The custom date panel appears only for the CUSTOM start date.
-			panCust.Visible = cbCarryExpDateId.SelectedValue.ToString() == "CUSTOM";
+			panCust.Visible = cbCarryExpDateId.SelectedValue != null && cbCarryExpDateId.SelectedValue.ToString() == "CUSTOM";
 		}
 		#endregion
 		#region Button Events
