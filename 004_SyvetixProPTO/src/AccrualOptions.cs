@@ -280,17 +280,9 @@ namespace Syvetix.ProPTO
 						// ptotype is used as a column name of PTOEMPAV.
 						cmd = new SqlCommand( "select "+ptotype.ToUpper()+" from PTOEMPAV where EMPLOYID = @empid", MainForm.Connection1 );
 						cmd.Parameters.AddWithValue( "@empid", empid );
-						dyngpvalue = new decimal( 0 );
-						try
-						{
-							// A missing row or a NULL column fails here and this employee and type
-							// is skipped, so the card keeps its value.
-							dyngpvalue = decimal.Parse( cmd.ExecuteScalar().ToString() );
-						}
-						catch
-						{
-							throw;
-						}
+						// A missing row or a NULL column fails here and this employee and type is
+						// skipped, so the card keeps its value.
+						dyngpvalue = decimal.Parse( cmd.ExecuteScalar().ToString() );
 						Logger.WriteToLog( "\tCurrent amount of PTO was "+dyngpvalue );
 						reductionValue = new decimal( 0 );
 						// Reductions only carry "VAC" or "SICK", so user-defined types never get
