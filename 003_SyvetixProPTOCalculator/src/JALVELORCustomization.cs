@@ -40,7 +40,6 @@ namespace Syvetix.ProPTO.Calculator
 		Hashtable htCurrentType;
 		Hashtable htOldClass;
 		Hashtable htOldType;
-		Hashtable htEditedBalances;
 
 		public JALVELORCustomization()
 		{
@@ -410,7 +409,6 @@ namespace Syvetix.ProPTO.Calculator
 			htBalances = new HashDouble();
 			htOldClass = new Hashtable();
 			htOldType = new Hashtable();
-			htEditedBalances = new Hashtable();
 			
 			SqlCommand cmd = new SqlCommand(s, scon);
 			
@@ -509,8 +507,6 @@ namespace Syvetix.ProPTO.Calculator
 		private decimal GetEmployeeBalance(string type)
 		{
 			decimal balance = 0;
-			if(htEditedBalances.ContainsKey(currentEmpId + "|" + type))
-				return (decimal)htEditedBalances[currentEmpId + "|" + type];
 			try
 			{
 				balance = decimal.Parse((string)htBalances[currentEmpId, type]);
@@ -581,7 +577,7 @@ namespace Syvetix.ProPTO.Calculator
 			decimal newBalance = GetEmployeeBalance(desttypeid) + hours;
 			cmd.Parameters.AddWithValue("@" + desttypeid, newBalance);
 			cmd.ExecuteNonQuery();
-			htEditedBalances[currentEmpId + "|" + desttypeid] = newBalance;
+			htBalances[currentEmpId, desttypeid] = newBalance.ToString();
 		}
 		#endregion
 	}
