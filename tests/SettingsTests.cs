@@ -66,8 +66,13 @@ namespace ProPTO.Tests
 				Ui.Find<RadioButton>(settings, "radReduceCardBalancesNo").Checked = true;
 				terminal = !Ui.Find<RadioButton>(settings, "radTerminalYes").Checked;
 				Ui.Find<RadioButton>(settings, terminal ? "radTerminalYes" : "radTerminalNo").Checked = true;
+				// Proxy: the password is kept, but not as plain text.
+				Ui.Find<CheckBox>(settings, "useproxy").Checked = false;
+				Ui.Find<TextBox>(settings, "txtPass").Text = "proxy.pass1";
 				Assert.Empty(Answering(() => Ui.Click(settings, "bOK"), null));
 			}
+			using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\SyveTix"))
+				Assert.DoesNotContain("proxy.pass1", Convert.ToString(key.GetValue("ProxPass")));
 
 			using (Settings settings = Open("tabOverride"))
 			{
@@ -79,6 +84,7 @@ namespace ProPTO.Tests
 				Assert.True(Ui.Find<CheckBox>(settings, "ckSkipNonCapture").Checked);
 				Assert.False(Ui.Find<RadioButton>(settings, "radReduceCardBalancesYes").Checked);
 				Assert.Equal(terminal, Ui.Find<RadioButton>(settings, "radTerminalYes").Checked);
+				Assert.Equal("proxy.pass1", Ui.Find<TextBox>(settings, "txtPass").Text);
 			}
 		}
 

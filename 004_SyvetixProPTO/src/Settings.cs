@@ -10,6 +10,8 @@ using System.Data;
 using Syvetix.ProPTO.com.syvetix.www;
 using System.IO;
 using System.Xml.Serialization;
+using System.Text;
+using System.Security.Cryptography;
 
 
 namespace Syvetix.ProPTO
@@ -135,7 +137,8 @@ namespace Syvetix.ProPTO
                     txtadd.Text = (string)a;
                     txtport.Text = (string)b;
                     txtuser.Text = (string)hRegKey.GetValue("ProxUser");
-                    txtPass.Text = (string)hRegKey.GetValue("ProxPass");
+                    object pass = hRegKey.GetValue("ProxPass");
+                    txtPass.Text = pass is byte[] ? Encoding.UTF8.GetString(ProtectedData.Unprotect((byte[])pass, null, DataProtectionScope.LocalMachine)) : (string)pass;
                     txtPost.Text = (string)hRegKey.GetValue("ProxPost");
                 }
             } catch (Exception exc) {
@@ -1542,7 +1545,7 @@ namespace Syvetix.ProPTO
                     hRegKey.SetValue("ProxUse", useproxy.Checked.ToString());
                     hRegKey.SetValue("ProxPost", txtPost.Text);
                     hRegKey.SetValue("ProxUser", txtuser.Text);
-                    hRegKey.SetValue("ProxPass", txtPass.Text);
+                    hRegKey.SetValue("ProxPass", ProtectedData.Protect(Encoding.UTF8.GetBytes(txtPass.Text), null, DataProtectionScope.LocalMachine));
                     hRegKey.SetValue("MultiServer", radTerminalYes.Checked ? "True" : "False");
 		
                 } catch (Exception exc) {
