@@ -66,6 +66,11 @@ namespace ProPTO.Tests
 				Assert.Equal(3, CalculateWizard.numBalancesChanged);
 				Ui.Click(wizard, "btnNext");
 
+				// Back from the last page commits nothing.
+				Assert.Empty(Answering(() => Ui.Click(wizard, "btnPrev"), null));
+				Assert.Empty(Db.Rows("select * from ptotransactionhistory"));
+				Ui.Click(wizard, "btnNext");
+
 				Assert.Contains("Commit Successful", Answering(() => Ui.Click(wizard, "btnFinish"), null));
 			}
 

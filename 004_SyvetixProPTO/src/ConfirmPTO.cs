@@ -69,6 +69,10 @@ namespace Syvetix.ProPTO
 
 		public override bool WizLeavingPage(Syvetix.WizardControl.NavigationDirection nd)
 		{
+			// Back returns to the review without saving or committing anything.
+			if(nd == Syvetix.WizardControl.NavigationDirection.Back)
+				return true;
+
 			//log the database if the user has specified advanced logging
 			bool advancedLogging = false;
 			try
