@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Syvetix;
@@ -98,6 +99,28 @@ namespace ProPTO.Tests
 					Assert.Equal("ESPO0005 Vacation PTOReduction -4 46", string.Join(" ", rows.Rows[0]["EmployeeID"], rows.Rows[0]["PTOType"],
 						rows.Rows[0]["TransType"], ((decimal)rows.Rows[0]["Hours"]).ToString("0.##"), ((decimal)rows.Rows[0]["Balance"]).ToString("0.##")));
 					Assert.Equal(new[] { "BegDate", "EndDate", "EmpId" }, ParameterNames(viewer));
+				}
+			}
+		}
+
+		[Fact]
+		public void ReportPickerShowsTheTotalsPerTypeUpToToday()
+		{
+			using (ReportPicker picker = new ReportPicker())
+			{
+				picker.Show();
+				Ui.Click(picker, "button1");
+
+				ReportViewer viewer = null;
+				foreach (Form open in Application.OpenForms)
+					viewer = open as ReportViewer ?? viewer;
+				Assert.NotNull(viewer);
+				using (viewer)
+				{
+					DataTable rows = (DataTable)((DataGridView)viewer.Report.Controls["grid"]).DataSource;
+					Assert.Equal(new[] { "SICK 8", "VAC 66" }, rows.Rows.Cast<DataRow>().Where(r => (decimal)r["Hours"] != 0)
+						.Select(r => r["PTOType"] + " " + ((decimal)r["Hours"]).ToString("0.##")));
+					Assert.Equal(new[] { "EndDate" }, ParameterNames(viewer));
 				}
 			}
 		}

@@ -80,6 +80,8 @@ namespace Syvetix.ProPTO
 				CrystalDecisions.Shared.ParameterField pf = new CrystalDecisions.Shared.ParameterField();
 				pf.ParameterFieldName = "EndDate";
 				pf.CurrentValues.Add(pdv);
+				rv.Report.ReportSource = rep;
+				rv.Report.ParameterFieldInfo.Add(pf);
 				rv.Show();
 			}
 		}
