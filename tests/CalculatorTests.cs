@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.IO;
 using System.Windows.Forms;
 using Syvetix.ProPTO.Calculator;
 using Xunit;
@@ -161,6 +162,33 @@ namespace ProPTO.Tests
 			Calculate();
 
 			Assert.Equal(new[] { "CHEN0003 16" }, Db.Rows("select empid, hours from ptotemptransactionhistory where transtype = 'PTOAccrual'"));
+		}
+
+		[Fact]
+		public void HeldHoursMoveToVacationOnTheAnniversary()
+		{
+			// Company 15736's customization (gsconfig.ini) holds what C1 codes earn and moves it into
+			// vacation when the code's anniversary falls in the run. Chen holds 10 hours and earns 2
+			// under each of two codes whose anniversary is the period's last day: 14 hours move.
+			Code("HA", "C1", "CONST", "HOUR", new object[] { "CONST", 0, 0, 0, null, null, 1, 40, "HOURS", "HOURS" });
+			Code("HB", "C1", "CONST", "HOUR", new object[] { "CONST", 0, 0, 0, null, null, 1, 40, "HOURS", "HOURS" });
+			Db.Scalar("update ptocodes set startdateid = 'CUSTOM', customstartdate = @p0", new SqlParameter("@p0", periodEnd));
+			Assign("CHEN0003", "HA");
+			Assign("CHEN0003", "HB");
+			Db.Scalar("insert into PTOEMPAV (EMPLOYID, VAC, c1) values ('CHEN0003', 0, 10)");
+			Import();
+			string ini = Syvetix.GSUtils.GeneralProperties.PTOClientPath + "gsconfig.ini";
+			File.WriteAllText(ini, "companyid=15736");
+			try
+			{
+				Calculate();
+			}
+			finally
+			{
+				File.Delete(ini);
+			}
+
+			Assert.Equal(new[] { "CHEN0003 14 0" }, Db.Rows("select EMPLOYID, VAC, c1 from PTOTEMP where EMPLOYID = 'CHEN0003'"));
 		}
 
 		#region Helpers

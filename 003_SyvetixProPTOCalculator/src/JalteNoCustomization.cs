@@ -584,8 +584,11 @@ namespace Syvetix.ProPTO.Calculator
                         if (toZero > 0)
                         {
                             CreateAccrualTransaction(empid, accumulatorBalanceType, -1 * toZero, scon);
+                            empData[empid].Balances[accumulatorBalanceType] -= toZero;
                         }
                     }
+                    // The engine adds res to the holding balance after this returns.
+                    this.empData[empid].Balances[accumulatorBalanceType] += res;
                 }
                 else
                 {
@@ -802,6 +805,9 @@ namespace Syvetix.ProPTO.Calculator
         {
             foreach (PTOTypes t in Enum.GetValues(typeof(PTOTypes)))
             {
+                // None has no type id.
+                if (t == PTOTypes.None)
+                    continue;
                 string ptoTypeID = EnumHelper.GetStringFromPTOType(t);
                 SqlCommand cmd = new SqlCommand();
                 cmd.Connection = conn;
