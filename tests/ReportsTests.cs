@@ -87,11 +87,7 @@ namespace ProPTO.Tests
 
 				Ui.Click(form, "bMakeReport");
 
-				ReportViewer viewer = null;
-				foreach (Form open in Application.OpenForms)
-					viewer = open as ReportViewer ?? viewer;
-				Assert.NotNull(viewer);
-				using (viewer)
+				using (ReportViewer viewer = OpenViewer())
 				{
 					DataGridView grid = (DataGridView)viewer.Report.Controls["grid"];
 					DataTable rows = (DataTable)grid.DataSource;
@@ -111,11 +107,7 @@ namespace ProPTO.Tests
 				picker.Show();
 				Ui.Click(picker, "button1");
 
-				ReportViewer viewer = null;
-				foreach (Form open in Application.OpenForms)
-					viewer = open as ReportViewer ?? viewer;
-				Assert.NotNull(viewer);
-				using (viewer)
+				using (ReportViewer viewer = OpenViewer())
 				{
 					DataTable rows = (DataTable)((DataGridView)viewer.Report.Controls["grid"]).DataSource;
 					Assert.Equal(new[] { "SICK 8", "VAC 66" }, rows.Rows.Cast<DataRow>().Where(r => (decimal)r["Hours"] != 0)
@@ -220,6 +212,16 @@ namespace ProPTO.Tests
 				Ui.Click(form, "bMakeReport");
 			}
 			return caption;
+		}
+
+		/// <summary>The report window that the last click opened.</summary>
+		private static ReportViewer OpenViewer()
+		{
+			ReportViewer viewer = null;
+			foreach (Form open in Application.OpenForms)
+				viewer = open as ReportViewer ?? viewer;
+			Assert.NotNull(viewer);
+			return viewer;
 		}
 
 		private static string[] ParameterNames(ReportViewer viewer)
